@@ -170,6 +170,16 @@ namespace AlmeTo
         {
             DataSet sharedStrings = new DataSet();
             sharedStrings.ReadXml(developmentPath + @"\xl\sharedStrings.xml");
+            // ReadXml makes si_Id only when some si has nested parts (runs, phonetic text); with
+            // plain strings only, the index of the si row is its shared-string number.
+            if (!sharedStrings.Tables["si"].Columns.Contains("si_Id"))
+            {
+                sharedStrings.Tables["si"].Columns.Add("si_Id", typeof(int));
+                for (int j = 0; j < sharedStrings.Tables["si"].Rows.Count; j++)
+                {
+                    sharedStrings.Tables["si"].Rows[j]["si_Id"] = j;
+                }
+            }
 
             if (worksheet_ds.Tables["c"] == null)
             {
