@@ -41,6 +41,10 @@ namespace AlmeTo
         /// also cancels columnNameFlg, so a header is never skipped twice.
         /// </summary>
         static int csvHeadRowCount;
+        /// <summary>
+        /// The log name that the error handler in Main uses; createReport sets it from the outputs.
+        /// </summary>
+        static string LogSaveFilePath;
 
 
 
@@ -126,9 +130,7 @@ namespace AlmeTo
             string FormatProviderStr = System.Windows.Forms.InputLanguage.DefaultInputLanguage.Culture.Name;
             // This is the fallback log name, used when no output path gives one. The <date> and
             // <time> tags are filled in just before the log is saved.
-            string LogSaveFilePath = "printlog<date><time>.log";
-            bool FOutflg = false;
-            bool OutPDFflag = false;
+            LogSaveFilePath = "printlog<date><time>.log";
 
             try
             {
@@ -154,1420 +156,7 @@ namespace AlmeTo
                 //ライセンス判定
                 licensecheck();
 
-                outstring = "";
-                Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
-                AssemblyCopyrightAttribute copyright = (AssemblyCopyrightAttribute)System.Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCopyrightAttribute));
-                // FullName is split on commas. The first two parts are the assembly name and the
-                // "Version=" entry.
-                outstring = outstring + assembly.FullName.Split(',')[0] + "," + assembly.FullName.Split(',')[1] + "\r\n";
-                outstring = outstring + copyright.Copyright + "\r\n\r\n";
-
-                //コマンドライン引数判定
-                for (int i = 0; i < args.Length; i++)
-                {
-                    Console.WriteLine("argument" + i + ":" + args[i]);
-                }
-                // Accepted arguments: [0] the definition file, [1] a row filter, [2] a data file
-                // that replaces the one in the definition, [3] a template file that replaces the
-                // one in the definition. Argument [1] may be an empty string so that [2] and [3]
-                // can be given.
-                if (args.Length != 1 && args.Length != 2 && args.Length != 3 && args.Length != 4)
-                {
-                    //エラー処理
-                    throw new Exception(errorStrRead("argumentOver"));
-                }
-                if (!System.IO.File.Exists(args[0]))
-                {
-                    //エラー処理
-                    throw new Exception(errorStrRead("fileNotFound"));
-                }
-                Console.WriteLine(errorStrRead("ReadStart").Replace("{0}", args[0]));
-                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("ReadStart").Replace("{0}", args[0]) + "\r\n";
-
-                try
-                {
-                    // Only the last four characters decide the format. ".xml" is read as a
-                    // DataSet; any other name is read as a workbook with IOFile and CSVColumnName
-                    // sheets.
-                    if (args[0].Substring(args[0].Length - 4) == ".xml")
-                    {
-                        DataSet dsIOFile = new DataSet();
-                        dsIOFile.ReadXml(args[0]);
-                        IOFiledt = dsIOFile.Tables["DefIO"];
-                        CSVColumnNamedt = dsIOFile.Tables["DefColumn"];
-
-                        // The XML tag name cannot contain "/". Copying the values into an
-                        // "AssainPartToI/O" column gives both definition formats the same column
-                        // name for the code below.
-                        IOFiledt.Columns.Add("AssainPartToI/O", typeof(string));
-                        for (int i = 0; i < IOFiledt.Rows.Count; i++)
-                            IOFiledt.Rows[i]["AssainPartToI/O"] = IOFiledt.Rows[i]["AssainPartToIO"];
-                        IOFiledt.Columns.Remove("AssainPartToIO");
-
-                        // The XML ColumnName values are moved into CSVColumnNo, which is the name
-                        // the workbook form uses.
-                        CSVColumnNamedt.Columns.Add("CSVColumnNo", typeof(string));
-                        for (int i = 0; i < CSVColumnNamedt.Rows.Count; i++)
-                            CSVColumnNamedt.Rows[i]["CSVColumnNo"] = CSVColumnNamedt.Rows[i]["ColumnName"];
-                        CSVColumnNamedt.Columns.Remove("ColumnName");
-                    }
-                    else
-                    {
-                        ecap.readSheet(args[0], "IOFile");
-                        try
-                        {
-                            // The seventh column is optional on the IOFile sheet. If reading A to
-                            // G fails, the sheet is read again as A to F.
-                            IOFiledt = ecap.captureColumn("A", "G", true);
-                        }
-                        catch (Exception)
-                        {
-                            IOFiledt = ecap.captureColumn("A", "F", true);
-                        }
-                        ecap.readSheet(args[0], "CSVColumnName");
-                        CSVColumnNamedt = ecap.captureColumn("A", "I", true);
-                    }
-                }
-                catch (Exception)
-                {
-                    //エラー処理
-                    throw new Exception(errorStrRead("definitionFormError"));
-                }
-                string modelexcelfilePath = "";
-                string modelwordfilePath = "";
-                string outputFile = "";
-                string inputcsvFile = "";
-                string outputpdfFile = "";
-                string outputPdfPath = "";
-                string outputxpsFile = "";
-                string outputprinterstr = "";
-                string outputfilePath = "";
-                int PageRowCount = 0;
-                SpecialLineFeedCharacter = "";
-                // Rows are handled in order. A later input row overwrites the data read by an
-                // earlier one, and output rows only count if their template kind is already set.
-                for (int i = 0; i < IOFiledt.Rows.Count; i++)
-                {
-                    if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "InputCSVFile")
-                    {
-                        // A non-empty third argument replaces the data file name in the definition
-                        // row itself. Later code that reads FileName then sees the override.
-                        if (args.Length == 3 || args.Length == 4)
-                            if (args[2] != "")
-                                IOFiledt.Rows[i]["FileName"] = args[2];
-                        for (int j = 0; j < IOFiledt.Columns.Count; j++)
-                        {
-                            if (IOFiledt.Columns[j].ColumnName == "SpecialLineFeedCharacter")
-                                if (IOFiledt.Rows[i][j].ToString() != "")
-                                    SpecialLineFeedCharacter = IOFiledt.Rows[i][j].ToString();
-                        }
-                        inputcsvFile = IOFiledt.Rows[i]["FileName"].ToString();
-                        if (IOFiledt.Rows[i]["CSVEncoding"].ToString() != "")
-                        {
-                            // An empty CSVColumnNameFlag means every line is data. Any other value
-                            // is parsed as the number of leading lines to skip; a non-numeric
-                            // value leaves the count at 0, and the first line is then dropped as a
-                            // header.
-                            if (IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString() == "")
-                            {
-                                csvdata = csv(IOFiledt.Rows[i]["FileName"].ToString(), System.Text.Encoding.GetEncoding(IOFiledt.Rows[i]["CSVEncoding"].ToString()));
-                            }
-                            else
-                            {
-                                Int32.TryParse(IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString(), out csvHeadRowCount);
-                                csvdata = csv(IOFiledt.Rows[i]["FileName"].ToString(), System.Text.Encoding.GetEncoding(IOFiledt.Rows[i]["CSVEncoding"].ToString()), true);
-                            }
-                        }
-                        else
-                        {
-                            if (IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString() == "")
-                            {
-                                csvdata = csv(IOFiledt.Rows[i]["FileName"].ToString());
-                            }
-                            else
-                            {
-                                Int32.TryParse(IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString(), out csvHeadRowCount);
-                                csvdata = csv(IOFiledt.Rows[i]["FileName"].ToString(), true);
-                            }
-                        }
-                    }
-                    else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "InputTSVFile")
-                    {
-                        // This is the same handling as the CSV row, but the fields are split on
-                        // tabs.
-                        if (args.Length == 3 || args.Length == 4)
-                            if (args[2] != "")
-                                IOFiledt.Rows[i]["FileName"] = args[2];
-                        for (int j = 0; j < IOFiledt.Columns.Count; j++)
-                        {
-                            if (IOFiledt.Columns[j].ColumnName == "SpecialLineFeedCharacter")
-                                if (IOFiledt.Rows[i][j].ToString() != "")
-                                    SpecialLineFeedCharacter = IOFiledt.Rows[i][j].ToString();
-                        }
-                        inputcsvFile = IOFiledt.Rows[i]["FileName"].ToString();
-                        if (IOFiledt.Rows[i]["CSVEncoding"].ToString() != "")
-                        {
-                            if (IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString() == "")
-                            {
-                                csvdata = tsv(IOFiledt.Rows[i]["FileName"].ToString(), System.Text.Encoding.GetEncoding(IOFiledt.Rows[i]["CSVEncoding"].ToString()));
-                            }
-                            else
-                            {
-                                Int32.TryParse(IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString(), out csvHeadRowCount);
-                                csvdata = tsv(IOFiledt.Rows[i]["FileName"].ToString(), System.Text.Encoding.GetEncoding(IOFiledt.Rows[i]["CSVEncoding"].ToString()), true);
-                            }
-                        }
-                        else
-                        {
-                            if (IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString() == "")
-                            {
-                                csvdata = tsv(IOFiledt.Rows[i]["FileName"].ToString());
-                            }
-                            else
-                            {
-                                Int32.TryParse(IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString(), out csvHeadRowCount);
-                                csvdata = tsv(IOFiledt.Rows[i]["FileName"].ToString(), true);
-                            }
-                        }
-                    }
-                    else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "InputExcelFile")
-                    {
-                        // A non-empty fourth argument replaces the template file for Excel and for
-                        // Word.
-                        if (args.Length == 4)
-                            if (args[3] != "")
-                                IOFiledt.Rows[i]["FileName"] = args[3];
-
-                        // Only the first template row is used, and it fixes whether this run
-                        // writes Excel or Word.
-                        if (outputfilePath == "")
-                        {
-                            outputfilePath = "Excel";
-                            modelexcelfilePath = IOFiledt.Rows[i]["FileName"].ToString();
-                            // For Excel, the SheetName column holds the template sheet name. It
-                            // may contain "[n]" tags, which are filled from the first data row
-                            // further down.
-                            modelwordfilePath = IOFiledt.Rows[i]["SheetName"].ToString();
-                            if (IOFiledt.Rows[i]["PageRowCount"].ToString() != "")
-                            {
-                                // A non-empty PageRowCount must be an integer, or Convert throws
-                                // and the run stops.
-                                PageRowCount = Convert.ToInt32(IOFiledt.Rows[i]["PageRowCount"]);
-                            }
-                        }
-                    }
-                    else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "InputWordFile")
-                    {
-                        if (args.Length == 4)
-                            if (args[3] != "")
-                                IOFiledt.Rows[i]["FileName"] = args[3];
-
-                        if (outputfilePath == "")
-                        {
-                            outputfilePath = "Word";
-                            modelexcelfilePath = IOFiledt.Rows[i]["FileName"].ToString();
-                            if (IOFiledt.Rows[i]["PageRowCount"].ToString() != "")
-                            {
-                                PageRowCount = Convert.ToInt32(IOFiledt.Rows[i]["PageRowCount"]);
-                            }
-                        }
-                    }
-                    else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputExcelFile")
-                    {
-                        // An output row only applies when it matches the template kind. An
-                        // OutputExcelFile row is skipped for a Word template, and if it comes
-                        // before the template row it is skipped for both.
-                        if (outputfilePath == "Excel")
-                        {
-                            outputFile = IOFiledt.Rows[i]["FileName"].ToString();
-                            // The supported tags are removed first, so that their angle brackets
-                            // do not trip the check for characters that are invalid in a file
-                            // name.
-                            string preOutput = outputFile.Replace("<date>", "").Replace("<time>", "");
-                            preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
-                            preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
-                            preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
-                            preOutput = preOutput.Replace("<random>", "");
-                            preOutput = preOutput.Replace("<dsname>", "");
-                            preOutput = preOutput.Replace("<defname>", "");
-                            preOutput = preOutput.Replace("<repformname>", "");
-                            // Some invalid characters are not checked here: ":" is allowed for
-                            // drive letters and "\" is the path separator. The same applies to
-                            // every output row below.
-                            if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
-                            {
-                                throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "xlsx"));
-                            }
-                            if (outputFile != "")
-                                FOutflg = true;
-                        }
-                    }
-                    else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputWordFile")
-                    {
-                        if (outputfilePath == "Word")
-                        {
-                            outputFile = IOFiledt.Rows[i]["FileName"].ToString();
-                            string preOutput = outputFile.Replace("<date>", "").Replace("<time>", "");
-                            preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
-                            preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
-                            preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
-                            preOutput = preOutput.Replace("<random>", "");
-                            preOutput = preOutput.Replace("<dsname>", "");
-                            preOutput = preOutput.Replace("<defname>", "");
-                            preOutput = preOutput.Replace("<repformname>", "");
-                            if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
-                            {
-                                throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "docx"));
-                            }
-                            if (outputFile != "")
-                                FOutflg = true;
-                        }
-                    }
-                    else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputExcel2003File")
-                    {
-                        if (outputfilePath == "Excel")
-                        {
-                            // The legacy .xls target shares the outputpdfFile variable and sets
-                            // OutPDFflag. Every output except the main xlsx or docx goes through
-                            // the Enterprise-only conversion path.
-                            outputpdfFile = IOFiledt.Rows[i]["FileName"].ToString();
-                            if (outputpdfFile != "")
-                                OutPDFflag = true;
-                            string preOutput = outputpdfFile.Replace("<date>", "").Replace("<time>", "");
-                            preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
-                            preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
-                            preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
-                            preOutput = preOutput.Replace("<random>", "");
-                            preOutput = preOutput.Replace("<dsname>", "");
-                            preOutput = preOutput.Replace("<defname>", "");
-                            preOutput = preOutput.Replace("<repformname>", "");
-                            if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
-                            {
-                                throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "xls"));
-                            }
-                        }
-                    }
-                    else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputWord2003File")
-                    {
-                        if (outputfilePath == "Word")
-                        {
-                            outputpdfFile = IOFiledt.Rows[i]["FileName"].ToString();
-                            if (outputpdfFile != "")
-                                OutPDFflag = true;
-                            string preOutput = outputpdfFile.Replace("<date>", "").Replace("<time>", "");
-                            preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
-                            preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
-                            preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
-                            preOutput = preOutput.Replace("<random>", "");
-                            preOutput = preOutput.Replace("<dsname>", "");
-                            preOutput = preOutput.Replace("<defname>", "");
-                            preOutput = preOutput.Replace("<repformname>", "");
-                            if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
-                            {
-                                throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "doc"));
-                            }
-                        }
-                    }
-                    else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputPdfFile")
-                    {
-                        outputPdfPath = IOFiledt.Rows[i]["FileName"].ToString();
-                        if (outputPdfPath != "")
-                            OutPDFflag = true;
-                        string preOutput = outputPdfPath.Replace("<date>", "").Replace("<time>", "");
-                        preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
-                        preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
-                        preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
-                        preOutput = preOutput.Replace("<random>", "");
-                        preOutput = preOutput.Replace("<dsname>", "");
-                        preOutput = preOutput.Replace("<defname>", "");
-                        preOutput = preOutput.Replace("<repformname>", "");
-                        if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
-                        {
-                            throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "pdf"));
-                        }
-                    }
-                    else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputXPSFile")
-                    {
-                        outputxpsFile = IOFiledt.Rows[i]["FileName"].ToString();
-                        if (outputxpsFile != "")
-                            OutPDFflag = true;
-                        string preOutput = outputxpsFile.Replace("<date>", "").Replace("<time>", "");
-                        preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
-                        preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
-                        preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
-                        preOutput = preOutput.Replace("<random>", "");
-                        preOutput = preOutput.Replace("<dsname>", "");
-                        preOutput = preOutput.Replace("<defname>", "");
-                        preOutput = preOutput.Replace("<repformname>", "");
-                        if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
-                        {
-                            throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "xps"));
-                        }
-
-                    }
-                    else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputPrinter")
-                    {
-                        // The printer entry may hold a printer name, "<DefaultPrinter>" and a
-                        // "<copies:n>" tag. It is parsed only when printing.
-                        outputprinterstr = IOFiledt.Rows[i]["FileName"].ToString();
-                        if (outputprinterstr != "")
-                            OutPDFflag = true;
-                    }
-
-
-                }
-
-                //エラー処理
-                if (csvdata.Rows.Count == 0)
-                {
-                    throw new Exception(errorStrRead("nullCSV"));
-                }
-
-                //エラー処理
-                if (csvdata.Rows.Count == 1 && csvdata.Columns.Count == 1)
-                {
-                    if (csvdata.Rows[0][0].ToString() == "")
-                    {
-                        throw new Exception(errorStrRead("nullCSV"));
-                    }
-                }
-
-                if (args.Length == 2 || args.Length == 3)
-                {
-                    if (args[1] != "")
-                    {
-                        // The second argument is a DataView RowFilter written with "[n]" column
-                        // references. Example: "[2]='A'" becomes "Cols2Cole='A'". A filter that
-                        // matches no rows ends the run.
-                        csvdata = dt_sort(csvdata, "", args[1].Replace("[", "Cols").Replace("]", "Cole"));
-                        //エラー処理
-                        if (csvdata.Rows.Count == 0)
-                        {
-                            throw new Exception(errorStrRead("csvExpressionError").Replace("{0}", args[1]));
-                        }
-                    }
-                }
-
-                //エラー判定
-                if (!FOutflg && !OutPDFflag)
-                {
-                    //エラー処理
-                    throw new Exception(errorStrRead("noOutFile"));
-                }
-
-                // The log takes its name from the first output that is set, in this order: main
-                // file, legacy file, PDF, XPS. Only the extension is swapped. A printer-only run
-                // keeps the fallback name.
-                if (outputFile != "")
-                {
-                    if (outputfilePath == "Excel")
-                    {
-                        LogSaveFilePath = outputFile.Replace(".xlsx", ".log");
-                    }
-                    else if (outputfilePath == "Word")
-                    {
-                        LogSaveFilePath = outputFile.Replace(".docx", ".log");
-                    }
-                }
-                else if (outputpdfFile != "")
-                {
-                    if (outputfilePath == "Excel")
-                    {
-                        LogSaveFilePath = outputpdfFile.Replace(".xls", ".log");
-                    }
-                    else
-                    {
-                        LogSaveFilePath = outputpdfFile.Replace(".doc", ".log");
-                    }
-                }
-                else if (outputPdfPath != "")
-                {
-                    LogSaveFilePath = outputPdfPath.Replace(".pdf", ".log");
-                }
-                else if (outputxpsFile != "")
-                {
-                    LogSaveFilePath = outputxpsFile.Replace(".xps", ".log");
-                }
-
-                // "[1]" is replaced by field 1 of the first data row, and so on. This needs at
-                // least one row, which the checks above ensure.
-                for (int i = 0; i < csvdata.Columns.Count; i++)
-                    modelwordfilePath = modelwordfilePath.Replace("[" + (i + 1).ToString() + "]", csvdata.Rows[0][i].ToString());
-
-                Console.WriteLine(errorStrRead("ReadEnd").Replace("{0}", args[0]));
-                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("ReadEnd").Replace("{0}", args[0]) + "\r\n";
-                Console.WriteLine(errorStrRead("ReadStart").Replace("{0}", inputcsvFile));
-                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("ReadStart").Replace("{0}", inputcsvFile) + "\r\n";
-                DataTable csvout = new DataTable();
-                string HiddenString = "";
-                for (int i = 0; i < CSVColumnNamedt.Rows.Count; i++)
-                {
-                    // The type is the text before the first comma. A second part of "hidden" adds
-                    // the column to the list of hidden rows. Decimal columns stay strings for
-                    // Word, so values can be formatted as text.
-                    switch (CSVColumnNamedt.Rows[i]["ColumnType"].ToString().Split(',')[0])
-                    {
-                        case "decimal":
-                            if (outputfilePath == "Excel")
-                            {
-                                csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(decimal));
-                            }
-                            else
-                            {
-                                csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(string));
-                            }
-                            break;
-                        case "string":
-                            csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(string));
-                            break;
-                        case "datetime":
-                            csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(DateTime));
-                            break;
-                        default:
-                            csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(string));
-                            break;
-                    }
-                    if (CSVColumnNamedt.Rows[i]["ColumnType"].ToString().Split(',').Length != 1)
-                    {
-                        if (CSVColumnNamedt.Rows[i]["Columntype"].ToString().Split(',')[1].ToLower() == "hidden")
-                        {
-                            HiddenString = HiddenString + CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString() + ",";
-                        }
-                    }
-                }
-                if (HiddenString.Length != 0)
-                {
-                    HiddenString = HiddenString.Substring(0, HiddenString.Length - 1);
-                }
-                // Each data column is matched to every definition row whose CSVColumnNo names it.
-                // One data column can therefore fill several output columns.
-                for (int i = 0; i < csvdata.Rows.Count; i++)
-                {
-                    DataRow row = csvout.NewRow();
-                    for (int j = 0; j < csvdata.Columns.Count; j++)
-                    {
-                        for (int k = 0; k < csvout.Columns.Count; k++)
-                        {
-                            for (int m = 0; m < CSVColumnNamedt.Rows.Count; m++)
-                            {
-                                if (csvdata.Columns[j].ToString() == CSVColumnNamedt.Rows[m]["CSVColumnNo"].ToString().Replace("[", "Cols").Replace("]", "Cole"))
-                                {
-                                    if (CSVColumnNamedt.Rows[m]["OutputLabelName"].ToString() == csvout.Columns[k].ToString())
-                                    {
-                                        decimal rstr = 0;
-                                        // For decimal columns, an empty field is stored as 0 so
-                                        // that the typed column accepts it.
-                                        if (csvout.Columns[k].DataType == typeof(decimal) && csvdata.Rows[i][j].ToString() == "")
-                                        {
-                                            row[k] = 0;
-                                        }
-                                        else if (csvout.Columns[k].DataType == typeof(DateTime) && csvdata.Rows[i][j].ToString().Length == 8 && decimal.TryParse(csvdata.Rows[i][j].ToString(), out rstr))
-                                        {
-                                            string DT = Convert.ToString(csvdata.Rows[i][j].ToString());
-                                            row[k] = Convert.ToDateTime(DT.Substring(0, 4) + "/" + DT.Substring(4, 2) + "/" + DT.Substring(6, 2));
-                                        }
-                                        else if (csvout.Columns[k].DataType == typeof(DateTime) && (csvdata.Rows[i][j].ToString() == "" || csvdata.Rows[i][j].ToString() == "0"))
-                                        {
-                                            // An empty or "0" date becomes DateTime ticks 0, which
-                                            // is 0001/01/01.
-                                            row[k] = new DateTime(0);
-                                        }
-                                        else
-                                        {
-                                            row[k] = csvdata.Rows[i][j].ToString();
-                                        }
-                                    }
-                                }
-                            }
-                        }
-                    }
-                    csvout.Rows.Add(row);
-                    // The row is added first so that csvout.Rows[i] can be addressed. Only cells
-                    // still empty after direct mapping are computed.
-                    for (int j = 0; j < csvout.Columns.Count; j++)
-                    {
-                        if (csvout.Rows[i][j].ToString() == "")
-                        {
-                            for (int k = 0; k < CSVColumnNamedt.Rows.Count; k++)
-                            {
-                                if (csvout.Columns[j].ToString() == CSVColumnNamedt.Rows[k]["OutputLabelName"].ToString())
-                                {
-                                    // A CSVColumnNo that did not match a data column is treated as
-                                    // a template. "<sequentialNo>" becomes the 1-based row number,
-                                    // and each "Cols<n>Cole" becomes field n of this row.
-                                    string sumString = CSVColumnNamedt.Rows[k]["CSVColumnNo"].ToString().Replace("[", "Cols").Replace("]", "Cole");
-                                    if (sumString != "")
-                                    {
-                                        sumString = sumString.Replace("<sequentialNo>", Convert.ToString(i + 1));
-                                        // Columns are replaced in order from 1. The name
-                                        // "Cols1Cole" does not occur inside "Cols10Cole" because
-                                        // of the closing "Cole", so the higher number is not hit
-                                        // by mistake.
-                                        for (int m = 0; m < csvdata.Columns.Count && sumString != ""; m++)
-                                        {
-                                            if (sumString.Contains(csvdata.Columns[m].ToString()))
-                                                sumString = sumString.Replace(csvdata.Columns[m].ToString(), csvdata.Rows[i][m].ToString());
-                                        }
-                                        if (sumString != "")
-                                        {
-                                            // This test compares the whole ColumnType, so
-                                            // "decimal,hidden" is kept as text and is not
-                                            // calculated.
-                                            if (CSVColumnNamedt.Rows[k]["ColumnType"].ToString().ToLower() == "decimal")
-                                            {
-                                                try
-                                                {
-                                                    csvout.Rows[i][j] = calculator(sumString);
-                                                }
-                                                catch (Exception ex)
-                                                {
-                                                    // The calculator message has a "{0}" slot. It is
-                                                    // filled with the definition's column reference.
-                                                    throw new Exception(ex.Message.Replace("{0}", CSVColumnNamedt.Rows[k]["CSVColumnNo"].ToString()));
-                                                }
-                                            }
-                                            else
-                                            {
-                                                csvout.Rows[i][j] = sumString;
-                                            }
-                                        }
-                                    }
-                                    else
-                                    {
-                                        // When CSVColumnNo is empty, ColumnExpression is evaluated
-                                        // as an aggregate over the whole data by
-                                        // DataTable.Compute. Example: "SUM([3])" becomes
-                                        // "SUM(Cols3Cole)".
-                                        if (CSVColumnNamedt.Rows[k]["ColumnExpression"].ToString() != "")
-                                        {
-                                            string sumString2 = CSVColumnNamedt.Rows[k]["ColumnExpression"].ToString().Replace("[", "Cols").Replace("]", "Cole");
-                                            string filterString = "";
-                                            string filterExp = CSVColumnNamedt.Rows[k]["ColumnFilter"].ToString().Replace("[", "Cols").Replace("]", "Cole");
-                                            if (filterExp != "")
-                                            {
-                                                // The ColumnFilter columns limit the aggregate to
-                                                // rows with the same values as the current row.
-                                                // Example: "[1],[2]" gives "Cols1Cole='x' AND
-                                                // Cols2Cole='y' ".
-                                                string[] filterList = filterExp.Split(',');
-                                                for (int l = 0; l < filterList.Length; l++)
-                                                {
-                                                    if (l != 0)
-                                                        filterString += "AND ";
-                                                    // Single quotes in the value are doubled so that the
-                                                    // filter literal stays well formed.
-                                                    filterString += filterList[l] + "='" + csvdata.Rows[i][filterList[l]].ToString().Replace("'", "''") + "' ";
-                                                }
-                                                if (filterString != "")
-                                                    csvout.Rows[i][j] = csvdata.Compute(sumString2, filterString);
-                                            }
-                                            else
-                                            {
-                                                csvout.Rows[i][j] = csvdata.Compute(sumString2, null);
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
-                    }
-                }
-
-                // The first row decides, for each column, whether FormatString applies. Later rows
-                // are formatted only if that first conversion to decimal worked.
-                bool[] formatStringfFlag = new bool[csvout.Columns.Count];
-                for (int i = 0; i < csvout.Rows.Count; i++)
-                {
-                    if (i == 0)
-                    {
-                        for (int j = 0; j < csvout.Columns.Count; j++)
-                        {
-                            for (int k = 0; k < CSVColumnNamedt.Rows.Count; k++)
-                            {
-                                if (csvout.Columns[j].ToString() == CSVColumnNamedt.Rows[k]["OutputLabelName"].ToString())
-                                {
-                                    // Every type other than exactly "string" is formatted through
-                                    // Convert.ToDecimal. This includes date columns, which fail
-                                    // the conversion and are left as they are.
-                                    if (CSVColumnNamedt.Rows[k]["ColumnType"].ToString() != "string")
-                                    {
-                                        if (CSVColumnNamedt.Rows[k]["FormatString"].ToString() != "")
-                                        {
-                                            try
-                                            {
-                                                csvout.Rows[i][j] = Convert.ToDecimal(csvout.Rows[i][j]).ToString(CSVColumnNamedt.Rows[k]["FormatString"].ToString());
-                                                formatStringfFlag[j] = true;
-                                            }
-                                            catch (Exception)
-                                            {
-                                                formatStringfFlag[j] = false;
-                                            }
-                                        }
-                                        else
-                                        {
-                                            formatStringfFlag[j] = false;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        formatStringfFlag[j] = false;
-                                    }
-                                }
-                            }
-                        }
-                    }
-                    else
-                    {
-                        for (int j = 0; j < csvout.Columns.Count; j++)
-                        {
-                            if (formatStringfFlag[j])
-                            {
-                                for (int k = 0; k < CSVColumnNamedt.Rows.Count; k++)
-                                {
-                                    if (csvout.Columns[j].ToString() == CSVColumnNamedt.Rows[k]["OutputLabelName"].ToString())
-                                    {
-                                        try
-                                        {
-                                            csvout.Rows[i][j] = Convert.ToDecimal(csvout.Rows[i][j]).ToString(CSVColumnNamedt.Rows[k]["FormatString"].ToString());
-                                        }
-                                        catch (Exception) { }
-                                    }
-                                }
-                            }
-                        }
-                    }
-                }
-
-
-
-                Console.WriteLine(errorStrRead("ReadEnd").Replace("{0}", inputcsvFile));
-                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("ReadEnd").Replace("{0}", inputcsvFile) + "\r\n";
-                Console.WriteLine(errorStrRead("dataOutputStart"));
-                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("dataOutputStart") + "\r\n";
-
-                string pageBreakStr = "";
-                // The labels of all columns that have a PageBreakFlag are joined with commas. The
-                // binder starts a new page when these values change.
-                for (int i = 0; i < CSVColumnNamedt.Rows.Count; i++)
-                {
-                    if (CSVColumnNamedt.Rows[i]["PageBreakFlag"].ToString() != "")
-                    {
-                        if (pageBreakStr == "")
-                            pageBreakStr += CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString();
-                        else
-                            pageBreakStr += "," + CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString();
-                    }
-                }
-
-                bool sortFlag = true;
-                int SortNo = 1;
-                string sortStr = "";
-                // The sort string is built from AscSort and DescSort numbers 1, 2, 3 and so on. It
-                // stops at the first missing number, so a gap drops every later key. Example:
-                // Asc=1 on "A" and Desc=2 on "B" give "A ASC,B DESC".
-                while (sortFlag)
-                {
-                    sortFlag = false;
-                    for (int i = 0; i < CSVColumnNamedt.Rows.Count; i++)
-                    {
-                        if (CSVColumnNamedt.Rows[i]["AscSort"].ToString() == SortNo.ToString())
-                        {
-                            sortFlag = true;
-                            if (SortNo != 1)
-                            {
-                                sortStr += ",";
-                            }
-                            sortStr += CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString() + " ASC";
-                            SortNo++;
-                            break;
-                        }
-                        else if (CSVColumnNamedt.Rows[i]["DescSort"].ToString() == SortNo.ToString())
-                        {
-                            sortFlag = true;
-                            if (SortNo != 1)
-                            {
-                                sortStr += ",";
-                            }
-                            sortStr += CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString() + " DESC";
-                            SortNo++;
-                            break;
-                        }
-                    }
-                }
-
-                // Without a main output file, the bound document is still written to the temp
-                // folder, because the conversions read from a file.
-                if (outputFile == "")
-                {
-                    if (outputfilePath == "Excel")
-                    {
-                        outputFile = System.IO.Path.GetTempPath() + @"print<date><time>.xlsx";
-                    }
-                    else
-                    {
-                        outputFile = System.IO.Path.GetTempPath() + @"print<date><time>.docx";
-                    }
-                }
-                // The time is read once, so every output name and the log share the same <date>
-                // and <time> values. <time> is HHmmss plus two digits of hundredths.
-                string dateString = System.DateTime.Now.ToString("yyyyMMdd");
-                string timeString = System.DateTime.Now.ToString("HHmmssff");
-
-
-                //辞書式に検索しにくくてすみません・・・
-                outputFile = outputFile.Replace("<date>", dateString).Replace("<time>", timeString);
-                outputFile = outputFile.Replace("<year>", dateString.Substring(0, 4)).Replace("<month>", dateString.Substring(4, 2)).Replace("<day>", dateString.Substring(6, 2));
-                outputFile = outputFile.Replace("<hour>", timeString.Substring(0, 2)).Replace("<minute>", timeString.Substring(2, 2));
-                outputFile = outputFile.Replace("<second>", timeString.Substring(4, 2)).Replace("<ms>", timeString.Substring(6, 2));
-                // GetRandomFileName has the form "xxxxxxxx.xxx". With the dot removed it gives an
-                // 11-character token.
-                outputFile = outputFile.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
-                // <dsname>, <defname> and <repformname> are the base names of the data file, the
-                // definition file and the template.
-                outputFile = outputFile.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
-                outputFile = outputFile.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
-                outputFile = outputFile.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
-                // GetFullPath makes a relative name absolute against the current working
-                // directory.
-                outputFile = System.IO.Path.GetFullPath(outputFile);
-
-                if (outputpdfFile != "")
-                {
-                    outputpdfFile = outputpdfFile.Replace("<date>", dateString).Replace("<time>", timeString);
-                    outputpdfFile = outputpdfFile.Replace("<year>", dateString.Substring(0, 4)).Replace("<month>", dateString.Substring(4, 2)).Replace("<day>", dateString.Substring(6, 2));
-                    outputpdfFile = outputpdfFile.Replace("<hour>", timeString.Substring(0, 2)).Replace("<minute>", timeString.Substring(2, 2));
-                    outputpdfFile = outputpdfFile.Replace("<second>", timeString.Substring(4, 2)).Replace("<ms>", timeString.Substring(6, 2));
-                    outputpdfFile = outputpdfFile.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
-                    outputpdfFile = outputpdfFile.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
-                    outputpdfFile = outputpdfFile.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
-                    outputpdfFile = outputpdfFile.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
-                    outputpdfFile = System.IO.Path.GetFullPath(outputpdfFile);
-                }
-
-                if (outputPdfPath != "")
-                {
-                    outputPdfPath = outputPdfPath.Replace("<date>", dateString).Replace("<time>", timeString);
-                    outputPdfPath = outputPdfPath.Replace("<year>", dateString.Substring(0, 4)).Replace("<month>", dateString.Substring(4, 2)).Replace("<day>", dateString.Substring(6, 2));
-                    outputPdfPath = outputPdfPath.Replace("<hour>", timeString.Substring(0, 2)).Replace("<minute>", timeString.Substring(2, 2));
-                    outputPdfPath = outputPdfPath.Replace("<second>", timeString.Substring(4, 2)).Replace("<ms>", timeString.Substring(6, 2));
-                    outputPdfPath = outputPdfPath.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
-                    outputPdfPath = outputPdfPath.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
-                    outputPdfPath = outputPdfPath.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
-                    outputPdfPath = outputPdfPath.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
-                    outputPdfPath = System.IO.Path.GetFullPath(outputPdfPath);
-                }
-
-                if (outputxpsFile != "")
-                {
-                    outputxpsFile = outputxpsFile.Replace("<date>", dateString).Replace("<time>", timeString);
-                    outputxpsFile = outputxpsFile.Replace("<year>", dateString.Substring(0, 4)).Replace("<month>", dateString.Substring(4, 2)).Replace("<day>", dateString.Substring(6, 2));
-                    outputxpsFile = outputxpsFile.Replace("<hour>", timeString.Substring(0, 2)).Replace("<minute>", timeString.Substring(2, 2));
-                    outputxpsFile = outputxpsFile.Replace("<second>", timeString.Substring(4, 2)).Replace("<ms>", timeString.Substring(6, 2));
-                    outputxpsFile = outputxpsFile.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
-                    outputxpsFile = outputxpsFile.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
-                    outputxpsFile = outputxpsFile.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
-                    outputxpsFile = outputxpsFile.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
-                    outputxpsFile = System.IO.Path.GetFullPath(outputxpsFile);
-                }
-
-                if (outputfilePath == "Excel")
-                {
-                    //テンプレートシートにCSVの内容をバインド//
-                    directoryCreate(outputFile);
-                    // The binder gets the built table plus the paging, sort and hidden-row
-                    // settings, and writes outputFile from the template.
-                    eDocuToolDataBinder.Excel.PageControl pc = new eDocuToolDataBinder.Excel.PageControl();
-                    pc.DataSource = csvout;
-                    pc.ChangingPageConditionString = pageBreakStr;
-                    if (PageRowCount != 0)
-                    {
-                        pc.ChangingPageRowCount = PageRowCount;
-                    }
-                    pc.sourceXlsxFileName = modelexcelfilePath;
-                    pc.sourceXlsxSheetName = modelwordfilePath;
-                    pc.outputXlsxFileName = outputFile;
-                    pc.SortConditionString = sortStr;
-                    pc.RowHiddenString = HiddenString;
-                    pc.ImageDataBinding = true;
-                    pc.ShapeTextDataBinding = true;
-                    pc.SmartArtTextDataBinding = true;
-                    pc.WordArtTextDataBinding = true;
-                    pc.LinkURLDataBinding = true;
-                    pc.ClearRowHidden = true;
-                    pc.headerFooterBinding = true;
-
-                    pc.DataBind();
-
-                    // The binder reports when its row-break limit was exceeded. The run continues
-                    // with a warning.
-                    if (pc.row_break_max_over)
-                    {
-                        Console.WriteLine(errorStrRead("rowBreakMaxOver"));
-                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("rowBreakMaxOver") + "\r\n";
-                    }
-
-
-                    Console.WriteLine(errorStrRead("dataOutputEnd"));
-                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("dataOutputEnd") + "\r\n";
-                    if (FOutflg)
-                    {
-
-                        Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "xlsx").Replace("{1}", outputFile));
-                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "xlsx").Replace("{1}", outputFile) + "\r\n";
-                    }
-                    if (OutPDFflag)
-                    {
-                        // PDF, XPS, legacy and print output run only for the Enterprise edition.
-                        // Other editions only log that each requested output was skipped.
-                        if (editionstr == "Enterprise")
-                        {
-                            string outptmpfile;
-                            outptmpfile = outputFile;
-                            string excelRet = "";
-                            string excelMsg = "";
-                            string excelxlsRet = "";
-                            string excelxlsMsg = "";
-                            string excelxpsRet = "";
-                            string excelxpsMsg = "";
-                            string excelprintRet = "";
-                            string excelprintMsg = "";
-
-                            //.Net Framework 3.0以降のみの問題クリア処理
-                            if (FOutflg)
-                            {
-                                // When the main file is kept, conversions work on a temp copy
-                                // named "<name>_P.xlsx". The temp copy is deleted afterwards. With
-                                // no main file, the temp output file itself is converted and then
-                                // deleted.
-                                outptmpfile = System.IO.Path.GetTempPath() + new System.IO.FileInfo(outputFile).Name.Replace(".xlsx", "_P.xlsx");
-                                byte[] copydata = System.IO.File.ReadAllBytes(outputFile);
-                                System.IO.File.WriteAllBytes(outptmpfile, copydata);
-                            }
-
-                            if (outputpdfFile != "")
-                            {
-                                try
-                                {
-                                    directoryCreate(outputpdfFile);
-                                    moco.xlsxToXls(outptmpfile, outputpdfFile, out excelxlsRet, out excelxlsMsg);
-                                    // The converter signals success with the return code "1". Any
-                                    // other code, or an exception, is logged as a failure and does
-                                    // not stop the other outputs.
-                                    if (excelxlsRet == "1")
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "xls").Replace("{1}", outputpdfFile));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "xls").Replace("{1}", outputpdfFile) + "\r\n";
-                                    }
-                                    else
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XLS"));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XLS") + "\r\n";
-                                    }
-                                }
-                                catch (Exception)
-                                {
-                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XLS"));
-                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XLS") + "\r\n";
-                                }
-                            }
-
-                            if (outputPdfPath != "")
-                            {
-                                try
-                                {
-                                    directoryCreate(outputPdfPath);
-                                    moco.xlsxToPdf(outptmpfile, outputPdfPath, "", 0, 0, null, out excelRet, out excelMsg);
-                                    if (excelRet == "1")
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "pdf").Replace("{1}", outputPdfPath));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "pdf").Replace("{1}", outputPdfPath) + "\r\n";
-                                    }
-                                    else
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "PDF"));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "PDF") + "\r\n";
-                                    }
-                                }
-                                catch (Exception)
-                                {
-                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "PDF"));
-                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "PDF") + "\r\n";
-                                }
-                            }
-                            if (outputxpsFile != "")
-                            {
-                                try
-                                {
-                                    directoryCreate(outputxpsFile);
-                                    moco.xlsxToXps(outptmpfile, outputxpsFile, "", 0, 0, null, out excelxpsRet, out excelxpsMsg);
-                                    if (excelxpsRet == "1")
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "xps").Replace("{1}", outputxpsFile));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "xps").Replace("{1}", outputxpsFile) + "\r\n";
-                                    }
-                                    else
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XPS"));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XPS") + "\r\n";
-                                    }
-                                }
-                                catch (Exception)
-                                {
-                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XPS"));
-                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XPS") + "\r\n";
-                                }
-                            }
-                            if (outputprinterstr != "")
-                            {
-                                try
-                                {
-
-                                    Int32 xlscopies = 1;
-                                    string xlscopiestr = "";
-                                    string xlscopieshke = "";
-                                    string xlsprinterstr = "";
-                                    // This looks for a "<copies:n>" tag in any case and collects
-                                    // the digits up to ">". Example: "Printer A<copies:3>" gives 3
-                                    // copies and the printer "Printer A".
-                                    for (int i = 0; i < outputprinterstr.Length; i++)
-                                    {
-                                        if (outputprinterstr.Substring(i, 1) == "<")
-                                        {
-                                            // Substring(i, 8) throws if a "<" lies within eight
-                                            // characters of the end. The catch below then reports
-                                            // a print failure.
-                                            xlscopiestr = outputprinterstr.Substring(i, 8);
-                                            if (xlscopiestr.ToLower() == "<copies:")
-                                            {
-                                                for (int j = i + 8; j < outputprinterstr.Length; j++)
-                                                {
-                                                    if (isNum(outputprinterstr.Substring(j, 1)))
-                                                    {
-                                                        xlscopieshke = xlscopieshke + outputprinterstr.Substring(j, 1);
-                                                    }
-                                                    else
-                                                    {
-                                                        if (outputprinterstr.Substring(j, 1) != ">")
-                                                        {
-                                                            i = j;
-                                                            xlscopiestr = "";
-                                                            xlscopieshke = "";
-                                                            break;
-                                                        }
-                                                        else
-                                                        {
-                                                            if (isNum(xlscopieshke))
-                                                            {
-                                                                xlscopiestr = xlscopiestr + xlscopieshke + ">";
-                                                            }
-                                                        }
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-                                    if (xlscopiestr != "")
-                                    {
-                                        xlsprinterstr = outputprinterstr.Replace(xlscopiestr, "");
-                                    }
-                                    else
-                                    {
-                                        xlsprinterstr = outputprinterstr;
-                                    }
-
-                                    if (xlscopieshke != "")
-                                    {
-                                        xlscopies = Convert.ToInt32(xlscopieshke);
-                                    }
-
-                                    // The exact entry "<DefaultPrinter>" is replaced by the system
-                                    // default printer name.
-                                    if (xlsprinterstr == "<DefaultPrinter>")
-                                    {
-                                        PrintDocument pd = new PrintDocument();
-                                        xlsprinterstr = xlsprinterstr.Replace("<DefaultPrinter>", pd.PrinterSettings.PrinterName);
-                                    }
-
-                                    // Any tags left in the name are removed, so that only the
-                                    // printer name is compared against the installed printers.
-                                    if (xlsprinterstr.Contains("<"))
-                                    {
-                                        bool xlsfindflag = false;
-                                        for (int i = 0; i < xlsprinterstr.Length; i++)
-                                        {
-                                            if (xlsfindflag)
-                                            {
-                                                xlsfindflag = false;
-                                                i = 0;
-                                            }
-                                            if ((xlsprinterstr.Substring(i, 1)) == "<")
-                                            {
-                                                for (int j = i; j < xlsprinterstr.Length; j++)
-                                                {
-                                                    if ((xlsprinterstr.Substring(j, 1)) == ">")
-                                                    {
-                                                        xlsprinterstr = xlsprinterstr.Replace(xlsprinterstr.Substring(i, j - i + 1), "");
-                                                        xlsfindflag = true;
-                                                    }
-                                                    else if ((xlsprinterstr.Substring(j, 1)) == "<")
-                                                    {
-                                                        i = j;
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-
-                                    //Mod x64 Print Exception
-                                    var xlsprinters = getPrinterList();
-                                    bool xlsPrintFind = false;
-                                    for (int i = 0; i < xlsprinters.Count; i++)
-                                    {
-                                        if (xlsprinters[i].ToString() == xlsprinterstr)
-                                        {
-                                            xlsPrintFind = true;
-                                            break;
-                                        }
-                                    }
-
-                                    if (!xlsPrintFind)
-                                    {
-                                        Console.WriteLine(errorStrRead("noPrinter"));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("noPrinter") + "\r\n";
-                                    }
-
-                                    moco.xlsxToPrinter(outptmpfile, xlsprinterstr, 0, 0, xlscopies, null, out excelprintRet, out excelprintMsg);
-                                    if (excelprintRet == "1")
-                                    {
-                                        Console.WriteLine(errorStrRead("printEnd").Replace("{0}", outputprinterstr));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printEnd").Replace("{0}", outputprinterstr) + "\r\n";
-                                    }
-                                    else
-                                    {
-                                        Console.WriteLine(errorStrRead("printFail"));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printFail") + "\r\n";
-                                    }
-                                }
-                                catch (Exception)
-                                {
-                                    Console.WriteLine(errorStrRead("printFail"));
-                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printFail") + "\r\n";
-                                }
-                            }
-                            // The temp file is deleted even when the main output is the temp file
-                            // itself.
-                            System.IO.File.Delete(outptmpfile);
-                        }
-                        else
-                        {
-                            if (outputpdfFile != "")
-                            {
-                                Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xls"));
-                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xls") + "\r\n";
-                            }
-                            if (outputPdfPath != "")
-                            {
-                                Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "pdf"));
-                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "pdf") + "\r\n";
-                            }
-                            if (outputxpsFile != "")
-                            {
-                                Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xps"));
-                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xps") + "\r\n";
-                            }
-                            if (outputprinterstr != "")
-                            {
-                                Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorPrinter"));
-                                // Unlike the other lines, this log line has no trailing CRLF.
-                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorPrinter");
-                            }
-                        }
-                    }
-                }
-                else if (outputfilePath == "Word")
-                {
-                    //テンプレートシートにCSVの内容をバインド//
-                    directoryCreate(outputFile);
-                    eDocuToolDataBinder.Word.PageControl pc = new eDocuToolDataBinder.Word.PageControl();
-                    pc.DataSource = csvout;
-                    pc.ChangingPageConditionString = pageBreakStr;
-                    if (PageRowCount != 0)
-                    {
-                        pc.ChangingPageRowCount = PageRowCount;
-                    }
-                    pc.sourceDocxFileName = modelexcelfilePath;
-                    pc.outputDocxFileName = outputFile;
-                    pc.ImageDataBinding = true;
-                    pc.ShapeTextDataBinding = true;
-                    pc.SmartArtTextDataBinding = true;
-                    pc.WordArtTextDataBinding = true;
-                    pc.DataBind();
-
-                    Console.WriteLine(errorStrRead("dataOutputEnd"));
-                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("dataOutputEnd") + "\r\n";
-                    if (FOutflg)
-                    {
-                        Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "docx").Replace("{1}", outputFile));
-                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "docx").Replace("{1}", outputFile) + "\r\n";
-                    }
-                    if (OutPDFflag)
-                    {
-                        if (editionstr == "Enterprise")
-                        {
-                            string outptmpfile;
-                            outptmpfile = outputFile;
-                            string wordRet = "";
-                            string wordMsg = "";
-                            string wordpdfRet = "";
-                            string wordpdfMsg = "";
-                            string wordxpsRet = "";
-                            string wordxpsMsg = "";
-                            string wordprintRet = "";
-                            string wordprintMsg = "";
-
-                            //.Net Framework 3.0以降のみの問題クリア処理
-                            if (FOutflg)
-                            {
-                                // This is the same temp-copy step as on the Excel side, with a
-                                // "_P.docx" suffix.
-                                outptmpfile = System.IO.Path.GetTempPath() + new System.IO.FileInfo(outputFile).Name.Replace(".docx", "_P.docx");
-                                byte[] copydata = System.IO.File.ReadAllBytes(outputFile);
-                                System.IO.File.WriteAllBytes(outptmpfile, copydata);
-                            }
-
-                            if (outputpdfFile != "")
-                            {
-                                try
-                                {
-                                    directoryCreate(outputpdfFile);
-                                    moco.docxToDoc(outptmpfile, outputpdfFile, out wordRet, out wordMsg);
-                                    if (wordRet == "1")
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "doc").Replace("{1}", outputpdfFile));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "doc").Replace("{1}", outputpdfFile) + "\r\n";
-                                    }
-                                    else
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "DOC"));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "DOC") + "\r\n";
-                                    }
-                                }
-                                catch (Exception)
-                                {
-                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "DOC"));
-                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "DOC") + "\r\n";
-                                }
-                            }
-
-                            if (outputPdfPath != "")
-                            {
-                                try
-                                {
-                                    directoryCreate(outputPdfPath);
-                                    moco.docxToPdf(outptmpfile, outputPdfPath, 0, 0, out wordpdfRet, out wordpdfMsg);
-                                    if (wordpdfRet == "1")
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "pdf").Replace("{1}", outputPdfPath));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "pdf").Replace("{1}", outputPdfPath) + "\r\n";
-                                    }
-                                    else
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "PDF"));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "PDF") + "\r\n";
-                                    }
-                                }
-                                catch (Exception)
-                                {
-                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "PDF"));
-                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "PDF") + "\r\n";
-                                }
-                            }
-                            if (outputxpsFile != "")
-                            {
-                                try
-                                {
-                                    directoryCreate(outputxpsFile);
-                                    moco.docxToXps(outptmpfile, outputxpsFile, 0, 0, out wordxpsRet, out wordxpsMsg);
-                                    if (wordxpsRet == "1")
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "xps").Replace("{1}", outputxpsFile));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "xps").Replace("{1}", outputxpsFile) + "\r\n";
-                                    }
-                                    else
-                                    {
-                                        Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XPS"));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XPS") + "\r\n";
-                                    }
-                                }
-                                catch (Exception)
-                                {
-                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XPS"));
-                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XPS") + "\r\n";
-                                }
-                            }
-                            if (outputprinterstr != "")
-                            {
-                                try
-                                {
-
-                                    Int32 wordcopies = 1;
-                                    string wordcopiestr = "";
-                                    string wordcopieshke = "";
-                                    string wordprinterstr = "";
-                                    // This is the same copies and printer-name parsing as on the
-                                    // Excel side.
-                                    for (int i = 0; i < outputprinterstr.Length; i++)
-                                    {
-                                        if (outputprinterstr.Substring(i, 1) == "<")
-                                        {
-                                            wordcopiestr = outputprinterstr.Substring(i, 8);
-                                            if (wordcopiestr.ToLower() == "<copies:")
-                                            {
-                                                for (int j = i + 8; j < outputprinterstr.Length; j++)
-                                                {
-                                                    if (isNum(outputprinterstr.Substring(j, 1)))
-                                                    {
-                                                        wordcopieshke = wordcopieshke + outputprinterstr.Substring(j, 1);
-                                                    }
-                                                    else
-                                                    {
-                                                        if (outputprinterstr.Substring(j, 1) != ">")
-                                                        {
-                                                            i = j;
-                                                            wordcopiestr = "";
-                                                            wordcopieshke = "";
-                                                            break;
-                                                        }
-                                                        else
-                                                        {
-                                                            if (isNum(wordcopieshke))
-                                                            {
-                                                                wordcopiestr = wordcopiestr + wordcopieshke + ">";
-                                                            }
-                                                        }
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-                                    if (wordcopiestr != "")
-                                    {
-                                        wordprinterstr = outputprinterstr.Replace(wordcopiestr, "");
-                                    }
-                                    else
-                                    {
-                                        wordprinterstr = outputprinterstr;
-                                    }
-
-                                    if (wordcopieshke != "")
-                                    {
-                                        wordcopies = Convert.ToInt32(wordcopieshke);
-                                    }
-
-                                    if (wordprinterstr == "<DefaultPrinter>")
-                                    {
-                                        PrintDocument pd = new PrintDocument();
-                                        wordprinterstr = wordprinterstr.Replace("<DefaultPrinter>", pd.PrinterSettings.PrinterName);
-                                    }
-
-
-                                    if (wordprinterstr.Contains("<"))
-                                    {
-                                        bool wordfindflag = false;
-                                        for (int i = 0; i < wordprinterstr.Length; i++)
-                                        {
-                                            if (wordfindflag)
-                                            {
-                                                wordfindflag = false;
-                                                i = 0;
-                                            }
-                                            if ((wordprinterstr.Substring(i, 1)) == "<")
-                                            {
-                                                for (int j = i; j < wordprinterstr.Length; j++)
-                                                {
-                                                    if ((wordprinterstr.Substring(j, 1)) == ">")
-                                                    {
-                                                        wordprinterstr = wordprinterstr.Replace(wordprinterstr.Substring(i, j - i + 1), "");
-                                                        wordfindflag = true;
-                                                    }
-                                                    else if ((wordprinterstr.Substring(j, 1)) == "<")
-                                                    {
-                                                        i = j;
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-                                    //Mod x64 Print Exception
-                                    var wordprinters = getPrinterList();
-                                    bool wordPrintFind = false;
-                                    for (int i = 0; i < wordprinters.Count; i++)
-                                    {
-                                        if (wordprinters[i].ToString() == wordprinterstr)
-                                        {
-                                            wordPrintFind = true;
-                                            break;
-                                        }
-                                    }
-
-                                    if (!wordPrintFind)
-                                    {
-                                        Console.WriteLine(errorStrRead("noPrinter"));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("noPrinter") + "\r\n";
-                                    }
-
-                                    moco.docxToPrinter(outptmpfile, wordprinterstr, 0, 0, wordcopies, out wordprintRet, out wordprintMsg);
-                                    if (wordprintRet == "1")
-                                    {
-                                        Console.WriteLine(errorStrRead("printEnd").Replace("{0}", outputprinterstr));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printEnd").Replace("{0}", outputprinterstr) + "\r\n";
-                                    }
-                                    else
-                                    {
-                                        Console.WriteLine(errorStrRead("printFail"));
-                                        outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printFail") + "\r\n";
-                                    }
-                                }
-                                catch (Exception)
-                                {
-                                    Console.WriteLine(errorStrRead("printFail"));
-                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printFail") + "\r\n";
-                                }
-                            }
-                            System.IO.File.Delete(outptmpfile);
-                        }
-                        else
-                        {
-                            if (outputpdfFile != "")
-                            {
-                                Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "doc"));
-                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "doc") + "\r\n";
-                            }
-                            if (outputPdfPath != "")
-                            {
-                                Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "pdf"));
-                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "pdf") + "\r\n";
-                            }
-                            if (outputxpsFile != "")
-                            {
-                                Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xps"));
-                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xps") + "\r\n";
-                            }
-                            if (outputprinterstr != "")
-                            {
-                                Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorPrinter"));
-                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorPrinter");
-                            }
-                        }
-                    }
-                }
-
-                // On success a log is written only in "All" mode. In "Error" mode a log is written
-                // only from the catch below.
-                if (logwritestr.ToLower() == "all")
-                {
-                    logSave(outstring, LogSaveFilePath.Replace("<date>", dateString).Replace("<time>", timeString));
-                }
+                createReport(args);
                 System.Environment.Exit(0);
             }
             catch (Exception ex)
@@ -1585,6 +174,1430 @@ namespace AlmeTo
                 System.Environment.Exit(9);
             }
 
+        }
+
+        /// <summary>
+        /// The report itself, behind the licence check: Main calls it only after licensecheck().
+        /// </summary>
+        private static void createReport(string[] args)
+        {
+            bool FOutflg = false;
+            bool OutPDFflag = false;
+
+            outstring = "";
+            Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
+            AssemblyCopyrightAttribute copyright = (AssemblyCopyrightAttribute)System.Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCopyrightAttribute));
+            // FullName is split on commas. The first two parts are the assembly name and the
+            // "Version=" entry.
+            outstring = outstring + assembly.FullName.Split(',')[0] + "," + assembly.FullName.Split(',')[1] + "\r\n";
+            outstring = outstring + copyright.Copyright + "\r\n\r\n";
+
+            //コマンドライン引数判定
+            for (int i = 0; i < args.Length; i++)
+            {
+                Console.WriteLine("argument" + i + ":" + args[i]);
+            }
+            // Accepted arguments: [0] the definition file, [1] a row filter, [2] a data file
+            // that replaces the one in the definition, [3] a template file that replaces the
+            // one in the definition. Argument [1] may be an empty string so that [2] and [3]
+            // can be given.
+            if (args.Length != 1 && args.Length != 2 && args.Length != 3 && args.Length != 4)
+            {
+                //エラー処理
+                throw new Exception(errorStrRead("argumentOver"));
+            }
+            if (!System.IO.File.Exists(args[0]))
+            {
+                //エラー処理
+                throw new Exception(errorStrRead("fileNotFound"));
+            }
+            Console.WriteLine(errorStrRead("ReadStart").Replace("{0}", args[0]));
+            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("ReadStart").Replace("{0}", args[0]) + "\r\n";
+
+            try
+            {
+                // Only the last four characters decide the format. ".xml" is read as a
+                // DataSet; any other name is read as a workbook with IOFile and CSVColumnName
+                // sheets.
+                if (args[0].Substring(args[0].Length - 4) == ".xml")
+                {
+                    DataSet dsIOFile = new DataSet();
+                    dsIOFile.ReadXml(args[0]);
+                    IOFiledt = dsIOFile.Tables["DefIO"];
+                    CSVColumnNamedt = dsIOFile.Tables["DefColumn"];
+
+                    // The XML tag name cannot contain "/". Copying the values into an
+                    // "AssainPartToI/O" column gives both definition formats the same column
+                    // name for the code below.
+                    IOFiledt.Columns.Add("AssainPartToI/O", typeof(string));
+                    for (int i = 0; i < IOFiledt.Rows.Count; i++)
+                        IOFiledt.Rows[i]["AssainPartToI/O"] = IOFiledt.Rows[i]["AssainPartToIO"];
+                    IOFiledt.Columns.Remove("AssainPartToIO");
+
+                    // The XML ColumnName values are moved into CSVColumnNo, which is the name
+                    // the workbook form uses.
+                    CSVColumnNamedt.Columns.Add("CSVColumnNo", typeof(string));
+                    for (int i = 0; i < CSVColumnNamedt.Rows.Count; i++)
+                        CSVColumnNamedt.Rows[i]["CSVColumnNo"] = CSVColumnNamedt.Rows[i]["ColumnName"];
+                    CSVColumnNamedt.Columns.Remove("ColumnName");
+                }
+                else
+                {
+                    ecap.readSheet(args[0], "IOFile");
+                    try
+                    {
+                        // The seventh column is optional on the IOFile sheet. If reading A to
+                        // G fails, the sheet is read again as A to F.
+                        IOFiledt = ecap.captureColumn("A", "G", true);
+                    }
+                    catch (Exception)
+                    {
+                        IOFiledt = ecap.captureColumn("A", "F", true);
+                    }
+                    ecap.readSheet(args[0], "CSVColumnName");
+                    CSVColumnNamedt = ecap.captureColumn("A", "I", true);
+                }
+            }
+            catch (Exception)
+            {
+                //エラー処理
+                throw new Exception(errorStrRead("definitionFormError"));
+            }
+            string modelexcelfilePath = "";
+            string modelwordfilePath = "";
+            string outputFile = "";
+            string inputcsvFile = "";
+            string outputpdfFile = "";
+            string outputPdfPath = "";
+            string outputxpsFile = "";
+            string outputprinterstr = "";
+            string outputfilePath = "";
+            int PageRowCount = 0;
+            SpecialLineFeedCharacter = "";
+            // Rows are handled in order. A later input row overwrites the data read by an
+            // earlier one, and output rows only count if their template kind is already set.
+            for (int i = 0; i < IOFiledt.Rows.Count; i++)
+            {
+                if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "InputCSVFile")
+                {
+                    // A non-empty third argument replaces the data file name in the definition
+                    // row itself. Later code that reads FileName then sees the override.
+                    if (args.Length == 3 || args.Length == 4)
+                        if (args[2] != "")
+                            IOFiledt.Rows[i]["FileName"] = args[2];
+                    for (int j = 0; j < IOFiledt.Columns.Count; j++)
+                    {
+                        if (IOFiledt.Columns[j].ColumnName == "SpecialLineFeedCharacter")
+                            if (IOFiledt.Rows[i][j].ToString() != "")
+                                SpecialLineFeedCharacter = IOFiledt.Rows[i][j].ToString();
+                    }
+                    inputcsvFile = IOFiledt.Rows[i]["FileName"].ToString();
+                    if (IOFiledt.Rows[i]["CSVEncoding"].ToString() != "")
+                    {
+                        // An empty CSVColumnNameFlag means every line is data. Any other value
+                        // is parsed as the number of leading lines to skip; a non-numeric
+                        // value leaves the count at 0, and the first line is then dropped as a
+                        // header.
+                        if (IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString() == "")
+                        {
+                            csvdata = csv(IOFiledt.Rows[i]["FileName"].ToString(), System.Text.Encoding.GetEncoding(IOFiledt.Rows[i]["CSVEncoding"].ToString()));
+                        }
+                        else
+                        {
+                            Int32.TryParse(IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString(), out csvHeadRowCount);
+                            csvdata = csv(IOFiledt.Rows[i]["FileName"].ToString(), System.Text.Encoding.GetEncoding(IOFiledt.Rows[i]["CSVEncoding"].ToString()), true);
+                        }
+                    }
+                    else
+                    {
+                        if (IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString() == "")
+                        {
+                            csvdata = csv(IOFiledt.Rows[i]["FileName"].ToString());
+                        }
+                        else
+                        {
+                            Int32.TryParse(IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString(), out csvHeadRowCount);
+                            csvdata = csv(IOFiledt.Rows[i]["FileName"].ToString(), true);
+                        }
+                    }
+                }
+                else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "InputTSVFile")
+                {
+                    // This is the same handling as the CSV row, but the fields are split on
+                    // tabs.
+                    if (args.Length == 3 || args.Length == 4)
+                        if (args[2] != "")
+                            IOFiledt.Rows[i]["FileName"] = args[2];
+                    for (int j = 0; j < IOFiledt.Columns.Count; j++)
+                    {
+                        if (IOFiledt.Columns[j].ColumnName == "SpecialLineFeedCharacter")
+                            if (IOFiledt.Rows[i][j].ToString() != "")
+                                SpecialLineFeedCharacter = IOFiledt.Rows[i][j].ToString();
+                    }
+                    inputcsvFile = IOFiledt.Rows[i]["FileName"].ToString();
+                    if (IOFiledt.Rows[i]["CSVEncoding"].ToString() != "")
+                    {
+                        if (IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString() == "")
+                        {
+                            csvdata = tsv(IOFiledt.Rows[i]["FileName"].ToString(), System.Text.Encoding.GetEncoding(IOFiledt.Rows[i]["CSVEncoding"].ToString()));
+                        }
+                        else
+                        {
+                            Int32.TryParse(IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString(), out csvHeadRowCount);
+                            csvdata = tsv(IOFiledt.Rows[i]["FileName"].ToString(), System.Text.Encoding.GetEncoding(IOFiledt.Rows[i]["CSVEncoding"].ToString()), true);
+                        }
+                    }
+                    else
+                    {
+                        if (IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString() == "")
+                        {
+                            csvdata = tsv(IOFiledt.Rows[i]["FileName"].ToString());
+                        }
+                        else
+                        {
+                            Int32.TryParse(IOFiledt.Rows[i]["CSVColumnNameFlag"].ToString(), out csvHeadRowCount);
+                            csvdata = tsv(IOFiledt.Rows[i]["FileName"].ToString(), true);
+                        }
+                    }
+                }
+                else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "InputExcelFile")
+                {
+                    // A non-empty fourth argument replaces the template file for Excel and for
+                    // Word.
+                    if (args.Length == 4)
+                        if (args[3] != "")
+                            IOFiledt.Rows[i]["FileName"] = args[3];
+
+                    // Only the first template row is used, and it fixes whether this run
+                    // writes Excel or Word.
+                    if (outputfilePath == "")
+                    {
+                        outputfilePath = "Excel";
+                        modelexcelfilePath = IOFiledt.Rows[i]["FileName"].ToString();
+                        // For Excel, the SheetName column holds the template sheet name. It
+                        // may contain "[n]" tags, which are filled from the first data row
+                        // further down.
+                        modelwordfilePath = IOFiledt.Rows[i]["SheetName"].ToString();
+                        if (IOFiledt.Rows[i]["PageRowCount"].ToString() != "")
+                        {
+                            // A non-empty PageRowCount must be an integer, or Convert throws
+                            // and the run stops.
+                            PageRowCount = Convert.ToInt32(IOFiledt.Rows[i]["PageRowCount"]);
+                        }
+                    }
+                }
+                else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "InputWordFile")
+                {
+                    if (args.Length == 4)
+                        if (args[3] != "")
+                            IOFiledt.Rows[i]["FileName"] = args[3];
+
+                    if (outputfilePath == "")
+                    {
+                        outputfilePath = "Word";
+                        modelexcelfilePath = IOFiledt.Rows[i]["FileName"].ToString();
+                        if (IOFiledt.Rows[i]["PageRowCount"].ToString() != "")
+                        {
+                            PageRowCount = Convert.ToInt32(IOFiledt.Rows[i]["PageRowCount"]);
+                        }
+                    }
+                }
+                else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputExcelFile")
+                {
+                    // An output row only applies when it matches the template kind. An
+                    // OutputExcelFile row is skipped for a Word template, and if it comes
+                    // before the template row it is skipped for both.
+                    if (outputfilePath == "Excel")
+                    {
+                        outputFile = IOFiledt.Rows[i]["FileName"].ToString();
+                        // The supported tags are removed first, so that their angle brackets
+                        // do not trip the check for characters that are invalid in a file
+                        // name.
+                        string preOutput = outputFile.Replace("<date>", "").Replace("<time>", "");
+                        preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
+                        preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
+                        preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
+                        preOutput = preOutput.Replace("<random>", "");
+                        preOutput = preOutput.Replace("<dsname>", "");
+                        preOutput = preOutput.Replace("<defname>", "");
+                        preOutput = preOutput.Replace("<repformname>", "");
+                        // Some invalid characters are not checked here: ":" is allowed for
+                        // drive letters and "\" is the path separator. The same applies to
+                        // every output row below.
+                        if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
+                        {
+                            throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "xlsx"));
+                        }
+                        if (outputFile != "")
+                            FOutflg = true;
+                    }
+                }
+                else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputWordFile")
+                {
+                    if (outputfilePath == "Word")
+                    {
+                        outputFile = IOFiledt.Rows[i]["FileName"].ToString();
+                        string preOutput = outputFile.Replace("<date>", "").Replace("<time>", "");
+                        preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
+                        preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
+                        preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
+                        preOutput = preOutput.Replace("<random>", "");
+                        preOutput = preOutput.Replace("<dsname>", "");
+                        preOutput = preOutput.Replace("<defname>", "");
+                        preOutput = preOutput.Replace("<repformname>", "");
+                        if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
+                        {
+                            throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "docx"));
+                        }
+                        if (outputFile != "")
+                            FOutflg = true;
+                    }
+                }
+                else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputExcel2003File")
+                {
+                    if (outputfilePath == "Excel")
+                    {
+                        // The legacy .xls target shares the outputpdfFile variable and sets
+                        // OutPDFflag. Every output except the main xlsx or docx goes through
+                        // the Enterprise-only conversion path.
+                        outputpdfFile = IOFiledt.Rows[i]["FileName"].ToString();
+                        if (outputpdfFile != "")
+                            OutPDFflag = true;
+                        string preOutput = outputpdfFile.Replace("<date>", "").Replace("<time>", "");
+                        preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
+                        preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
+                        preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
+                        preOutput = preOutput.Replace("<random>", "");
+                        preOutput = preOutput.Replace("<dsname>", "");
+                        preOutput = preOutput.Replace("<defname>", "");
+                        preOutput = preOutput.Replace("<repformname>", "");
+                        if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
+                        {
+                            throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "xls"));
+                        }
+                    }
+                }
+                else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputWord2003File")
+                {
+                    if (outputfilePath == "Word")
+                    {
+                        outputpdfFile = IOFiledt.Rows[i]["FileName"].ToString();
+                        if (outputpdfFile != "")
+                            OutPDFflag = true;
+                        string preOutput = outputpdfFile.Replace("<date>", "").Replace("<time>", "");
+                        preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
+                        preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
+                        preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
+                        preOutput = preOutput.Replace("<random>", "");
+                        preOutput = preOutput.Replace("<dsname>", "");
+                        preOutput = preOutput.Replace("<defname>", "");
+                        preOutput = preOutput.Replace("<repformname>", "");
+                        if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
+                        {
+                            throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "doc"));
+                        }
+                    }
+                }
+                else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputPdfFile")
+                {
+                    outputPdfPath = IOFiledt.Rows[i]["FileName"].ToString();
+                    if (outputPdfPath != "")
+                        OutPDFflag = true;
+                    string preOutput = outputPdfPath.Replace("<date>", "").Replace("<time>", "");
+                    preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
+                    preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
+                    preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
+                    preOutput = preOutput.Replace("<random>", "");
+                    preOutput = preOutput.Replace("<dsname>", "");
+                    preOutput = preOutput.Replace("<defname>", "");
+                    preOutput = preOutput.Replace("<repformname>", "");
+                    if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
+                    {
+                        throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "pdf"));
+                    }
+                }
+                else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputXPSFile")
+                {
+                    outputxpsFile = IOFiledt.Rows[i]["FileName"].ToString();
+                    if (outputxpsFile != "")
+                        OutPDFflag = true;
+                    string preOutput = outputxpsFile.Replace("<date>", "").Replace("<time>", "");
+                    preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
+                    preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
+                    preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
+                    preOutput = preOutput.Replace("<random>", "");
+                    preOutput = preOutput.Replace("<dsname>", "");
+                    preOutput = preOutput.Replace("<defname>", "");
+                    preOutput = preOutput.Replace("<repformname>", "");
+                    if (preOutput.Contains("<") || preOutput.Contains(">") || preOutput.Contains("*") || preOutput.Contains("\"") || preOutput.Contains("|") || preOutput.Contains("?"))
+                    {
+                        throw new Exception(errorStrRead("outputFileNameError").Replace("{0}", "xps"));
+                    }
+
+                }
+                else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputPrinter")
+                {
+                    // The printer entry may hold a printer name, "<DefaultPrinter>" and a
+                    // "<copies:n>" tag. It is parsed only when printing.
+                    outputprinterstr = IOFiledt.Rows[i]["FileName"].ToString();
+                    if (outputprinterstr != "")
+                        OutPDFflag = true;
+                }
+
+
+            }
+
+            //エラー処理
+            if (csvdata.Rows.Count == 0)
+            {
+                throw new Exception(errorStrRead("nullCSV"));
+            }
+
+            //エラー処理
+            if (csvdata.Rows.Count == 1 && csvdata.Columns.Count == 1)
+            {
+                if (csvdata.Rows[0][0].ToString() == "")
+                {
+                    throw new Exception(errorStrRead("nullCSV"));
+                }
+            }
+
+            if (args.Length == 2 || args.Length == 3)
+            {
+                if (args[1] != "")
+                {
+                    // The second argument is a DataView RowFilter written with "[n]" column
+                    // references. Example: "[2]='A'" becomes "Cols2Cole='A'". A filter that
+                    // matches no rows ends the run.
+                    csvdata = dt_sort(csvdata, "", args[1].Replace("[", "Cols").Replace("]", "Cole"));
+                    //エラー処理
+                    if (csvdata.Rows.Count == 0)
+                    {
+                        throw new Exception(errorStrRead("csvExpressionError").Replace("{0}", args[1]));
+                    }
+                }
+            }
+
+            //エラー判定
+            if (!FOutflg && !OutPDFflag)
+            {
+                //エラー処理
+                throw new Exception(errorStrRead("noOutFile"));
+            }
+
+            // The log takes its name from the first output that is set, in this order: main
+            // file, legacy file, PDF, XPS. Only the extension is swapped. A printer-only run
+            // keeps the fallback name.
+            if (outputFile != "")
+            {
+                if (outputfilePath == "Excel")
+                {
+                    LogSaveFilePath = outputFile.Replace(".xlsx", ".log");
+                }
+                else if (outputfilePath == "Word")
+                {
+                    LogSaveFilePath = outputFile.Replace(".docx", ".log");
+                }
+            }
+            else if (outputpdfFile != "")
+            {
+                if (outputfilePath == "Excel")
+                {
+                    LogSaveFilePath = outputpdfFile.Replace(".xls", ".log");
+                }
+                else
+                {
+                    LogSaveFilePath = outputpdfFile.Replace(".doc", ".log");
+                }
+            }
+            else if (outputPdfPath != "")
+            {
+                LogSaveFilePath = outputPdfPath.Replace(".pdf", ".log");
+            }
+            else if (outputxpsFile != "")
+            {
+                LogSaveFilePath = outputxpsFile.Replace(".xps", ".log");
+            }
+
+            // "[1]" is replaced by field 1 of the first data row, and so on. This needs at
+            // least one row, which the checks above ensure.
+            for (int i = 0; i < csvdata.Columns.Count; i++)
+                modelwordfilePath = modelwordfilePath.Replace("[" + (i + 1).ToString() + "]", csvdata.Rows[0][i].ToString());
+
+            Console.WriteLine(errorStrRead("ReadEnd").Replace("{0}", args[0]));
+            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("ReadEnd").Replace("{0}", args[0]) + "\r\n";
+            Console.WriteLine(errorStrRead("ReadStart").Replace("{0}", inputcsvFile));
+            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("ReadStart").Replace("{0}", inputcsvFile) + "\r\n";
+            DataTable csvout = new DataTable();
+            string HiddenString = "";
+            for (int i = 0; i < CSVColumnNamedt.Rows.Count; i++)
+            {
+                // The type is the text before the first comma. A second part of "hidden" adds
+                // the column to the list of hidden rows. Decimal columns stay strings for
+                // Word, so values can be formatted as text.
+                switch (CSVColumnNamedt.Rows[i]["ColumnType"].ToString().Split(',')[0])
+                {
+                    case "decimal":
+                        if (outputfilePath == "Excel")
+                        {
+                            csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(decimal));
+                        }
+                        else
+                        {
+                            csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(string));
+                        }
+                        break;
+                    case "string":
+                        csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(string));
+                        break;
+                    case "datetime":
+                        csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(DateTime));
+                        break;
+                    default:
+                        csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(string));
+                        break;
+                }
+                if (CSVColumnNamedt.Rows[i]["ColumnType"].ToString().Split(',').Length != 1)
+                {
+                    if (CSVColumnNamedt.Rows[i]["Columntype"].ToString().Split(',')[1].ToLower() == "hidden")
+                    {
+                        HiddenString = HiddenString + CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString() + ",";
+                    }
+                }
+            }
+            if (HiddenString.Length != 0)
+            {
+                HiddenString = HiddenString.Substring(0, HiddenString.Length - 1);
+            }
+            // Each data column is matched to every definition row whose CSVColumnNo names it.
+            // One data column can therefore fill several output columns.
+            for (int i = 0; i < csvdata.Rows.Count; i++)
+            {
+                DataRow row = csvout.NewRow();
+                for (int j = 0; j < csvdata.Columns.Count; j++)
+                {
+                    for (int k = 0; k < csvout.Columns.Count; k++)
+                    {
+                        for (int m = 0; m < CSVColumnNamedt.Rows.Count; m++)
+                        {
+                            if (csvdata.Columns[j].ToString() == CSVColumnNamedt.Rows[m]["CSVColumnNo"].ToString().Replace("[", "Cols").Replace("]", "Cole"))
+                            {
+                                if (CSVColumnNamedt.Rows[m]["OutputLabelName"].ToString() == csvout.Columns[k].ToString())
+                                {
+                                    decimal rstr = 0;
+                                    // For decimal columns, an empty field is stored as 0 so
+                                    // that the typed column accepts it.
+                                    if (csvout.Columns[k].DataType == typeof(decimal) && csvdata.Rows[i][j].ToString() == "")
+                                    {
+                                        row[k] = 0;
+                                    }
+                                    else if (csvout.Columns[k].DataType == typeof(DateTime) && csvdata.Rows[i][j].ToString().Length == 8 && decimal.TryParse(csvdata.Rows[i][j].ToString(), out rstr))
+                                    {
+                                        string DT = Convert.ToString(csvdata.Rows[i][j].ToString());
+                                        row[k] = Convert.ToDateTime(DT.Substring(0, 4) + "/" + DT.Substring(4, 2) + "/" + DT.Substring(6, 2));
+                                    }
+                                    else if (csvout.Columns[k].DataType == typeof(DateTime) && (csvdata.Rows[i][j].ToString() == "" || csvdata.Rows[i][j].ToString() == "0"))
+                                    {
+                                        // An empty or "0" date becomes DateTime ticks 0, which
+                                        // is 0001/01/01.
+                                        row[k] = new DateTime(0);
+                                    }
+                                    else
+                                    {
+                                        row[k] = csvdata.Rows[i][j].ToString();
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                csvout.Rows.Add(row);
+                // The row is added first so that csvout.Rows[i] can be addressed. Only cells
+                // still empty after direct mapping are computed.
+                for (int j = 0; j < csvout.Columns.Count; j++)
+                {
+                    if (csvout.Rows[i][j].ToString() == "")
+                    {
+                        for (int k = 0; k < CSVColumnNamedt.Rows.Count; k++)
+                        {
+                            if (csvout.Columns[j].ToString() == CSVColumnNamedt.Rows[k]["OutputLabelName"].ToString())
+                            {
+                                // A CSVColumnNo that did not match a data column is treated as
+                                // a template. "<sequentialNo>" becomes the 1-based row number,
+                                // and each "Cols<n>Cole" becomes field n of this row.
+                                string sumString = CSVColumnNamedt.Rows[k]["CSVColumnNo"].ToString().Replace("[", "Cols").Replace("]", "Cole");
+                                if (sumString != "")
+                                {
+                                    sumString = sumString.Replace("<sequentialNo>", Convert.ToString(i + 1));
+                                    // Columns are replaced in order from 1. The name
+                                    // "Cols1Cole" does not occur inside "Cols10Cole" because
+                                    // of the closing "Cole", so the higher number is not hit
+                                    // by mistake.
+                                    for (int m = 0; m < csvdata.Columns.Count && sumString != ""; m++)
+                                    {
+                                        if (sumString.Contains(csvdata.Columns[m].ToString()))
+                                            sumString = sumString.Replace(csvdata.Columns[m].ToString(), csvdata.Rows[i][m].ToString());
+                                    }
+                                    if (sumString != "")
+                                    {
+                                        // This test compares the whole ColumnType, so
+                                        // "decimal,hidden" is kept as text and is not
+                                        // calculated.
+                                        if (CSVColumnNamedt.Rows[k]["ColumnType"].ToString().ToLower() == "decimal")
+                                        {
+                                            try
+                                            {
+                                                csvout.Rows[i][j] = calculator(sumString);
+                                            }
+                                            catch (Exception ex)
+                                            {
+                                                // The calculator message has a "{0}" slot. It is
+                                                // filled with the definition's column reference.
+                                                throw new Exception(ex.Message.Replace("{0}", CSVColumnNamedt.Rows[k]["CSVColumnNo"].ToString()));
+                                            }
+                                        }
+                                        else
+                                        {
+                                            csvout.Rows[i][j] = sumString;
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    // When CSVColumnNo is empty, ColumnExpression is evaluated
+                                    // as an aggregate over the whole data by
+                                    // DataTable.Compute. Example: "SUM([3])" becomes
+                                    // "SUM(Cols3Cole)".
+                                    if (CSVColumnNamedt.Rows[k]["ColumnExpression"].ToString() != "")
+                                    {
+                                        string sumString2 = CSVColumnNamedt.Rows[k]["ColumnExpression"].ToString().Replace("[", "Cols").Replace("]", "Cole");
+                                        string filterString = "";
+                                        string filterExp = CSVColumnNamedt.Rows[k]["ColumnFilter"].ToString().Replace("[", "Cols").Replace("]", "Cole");
+                                        if (filterExp != "")
+                                        {
+                                            // The ColumnFilter columns limit the aggregate to
+                                            // rows with the same values as the current row.
+                                            // Example: "[1],[2]" gives "Cols1Cole='x' AND
+                                            // Cols2Cole='y' ".
+                                            string[] filterList = filterExp.Split(',');
+                                            for (int l = 0; l < filterList.Length; l++)
+                                            {
+                                                if (l != 0)
+                                                    filterString += "AND ";
+                                                // Single quotes in the value are doubled so that the
+                                                // filter literal stays well formed.
+                                                filterString += filterList[l] + "='" + csvdata.Rows[i][filterList[l]].ToString().Replace("'", "''") + "' ";
+                                            }
+                                            if (filterString != "")
+                                                csvout.Rows[i][j] = csvdata.Compute(sumString2, filterString);
+                                        }
+                                        else
+                                        {
+                                            csvout.Rows[i][j] = csvdata.Compute(sumString2, null);
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            // The first row decides, for each column, whether FormatString applies. Later rows
+            // are formatted only if that first conversion to decimal worked.
+            bool[] formatStringfFlag = new bool[csvout.Columns.Count];
+            for (int i = 0; i < csvout.Rows.Count; i++)
+            {
+                if (i == 0)
+                {
+                    for (int j = 0; j < csvout.Columns.Count; j++)
+                    {
+                        for (int k = 0; k < CSVColumnNamedt.Rows.Count; k++)
+                        {
+                            if (csvout.Columns[j].ToString() == CSVColumnNamedt.Rows[k]["OutputLabelName"].ToString())
+                            {
+                                // Every type other than exactly "string" is formatted through
+                                // Convert.ToDecimal. This includes date columns, which fail
+                                // the conversion and are left as they are.
+                                if (CSVColumnNamedt.Rows[k]["ColumnType"].ToString() != "string")
+                                {
+                                    if (CSVColumnNamedt.Rows[k]["FormatString"].ToString() != "")
+                                    {
+                                        try
+                                        {
+                                            csvout.Rows[i][j] = Convert.ToDecimal(csvout.Rows[i][j]).ToString(CSVColumnNamedt.Rows[k]["FormatString"].ToString());
+                                            formatStringfFlag[j] = true;
+                                        }
+                                        catch (Exception)
+                                        {
+                                            formatStringfFlag[j] = false;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        formatStringfFlag[j] = false;
+                                    }
+                                }
+                                else
+                                {
+                                    formatStringfFlag[j] = false;
+                                }
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    for (int j = 0; j < csvout.Columns.Count; j++)
+                    {
+                        if (formatStringfFlag[j])
+                        {
+                            for (int k = 0; k < CSVColumnNamedt.Rows.Count; k++)
+                            {
+                                if (csvout.Columns[j].ToString() == CSVColumnNamedt.Rows[k]["OutputLabelName"].ToString())
+                                {
+                                    try
+                                    {
+                                        csvout.Rows[i][j] = Convert.ToDecimal(csvout.Rows[i][j]).ToString(CSVColumnNamedt.Rows[k]["FormatString"].ToString());
+                                    }
+                                    catch (Exception) { }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+
+
+            Console.WriteLine(errorStrRead("ReadEnd").Replace("{0}", inputcsvFile));
+            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("ReadEnd").Replace("{0}", inputcsvFile) + "\r\n";
+            Console.WriteLine(errorStrRead("dataOutputStart"));
+            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("dataOutputStart") + "\r\n";
+
+            string pageBreakStr = "";
+            // The labels of all columns that have a PageBreakFlag are joined with commas. The
+            // binder starts a new page when these values change.
+            for (int i = 0; i < CSVColumnNamedt.Rows.Count; i++)
+            {
+                if (CSVColumnNamedt.Rows[i]["PageBreakFlag"].ToString() != "")
+                {
+                    if (pageBreakStr == "")
+                        pageBreakStr += CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString();
+                    else
+                        pageBreakStr += "," + CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString();
+                }
+            }
+
+            bool sortFlag = true;
+            int SortNo = 1;
+            string sortStr = "";
+            // The sort string is built from AscSort and DescSort numbers 1, 2, 3 and so on. It
+            // stops at the first missing number, so a gap drops every later key. Example:
+            // Asc=1 on "A" and Desc=2 on "B" give "A ASC,B DESC".
+            while (sortFlag)
+            {
+                sortFlag = false;
+                for (int i = 0; i < CSVColumnNamedt.Rows.Count; i++)
+                {
+                    if (CSVColumnNamedt.Rows[i]["AscSort"].ToString() == SortNo.ToString())
+                    {
+                        sortFlag = true;
+                        if (SortNo != 1)
+                        {
+                            sortStr += ",";
+                        }
+                        sortStr += CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString() + " ASC";
+                        SortNo++;
+                        break;
+                    }
+                    else if (CSVColumnNamedt.Rows[i]["DescSort"].ToString() == SortNo.ToString())
+                    {
+                        sortFlag = true;
+                        if (SortNo != 1)
+                        {
+                            sortStr += ",";
+                        }
+                        sortStr += CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString() + " DESC";
+                        SortNo++;
+                        break;
+                    }
+                }
+            }
+
+            // Without a main output file, the bound document is still written to the temp
+            // folder, because the conversions read from a file.
+            if (outputFile == "")
+            {
+                if (outputfilePath == "Excel")
+                {
+                    outputFile = System.IO.Path.GetTempPath() + @"print<date><time>.xlsx";
+                }
+                else
+                {
+                    outputFile = System.IO.Path.GetTempPath() + @"print<date><time>.docx";
+                }
+            }
+            // The time is read once, so every output name and the log share the same <date>
+            // and <time> values. <time> is HHmmss plus two digits of hundredths.
+            string dateString = System.DateTime.Now.ToString("yyyyMMdd");
+            string timeString = System.DateTime.Now.ToString("HHmmssff");
+
+
+            //辞書式に検索しにくくてすみません・・・
+            outputFile = outputFile.Replace("<date>", dateString).Replace("<time>", timeString);
+            outputFile = outputFile.Replace("<year>", dateString.Substring(0, 4)).Replace("<month>", dateString.Substring(4, 2)).Replace("<day>", dateString.Substring(6, 2));
+            outputFile = outputFile.Replace("<hour>", timeString.Substring(0, 2)).Replace("<minute>", timeString.Substring(2, 2));
+            outputFile = outputFile.Replace("<second>", timeString.Substring(4, 2)).Replace("<ms>", timeString.Substring(6, 2));
+            // GetRandomFileName has the form "xxxxxxxx.xxx". With the dot removed it gives an
+            // 11-character token.
+            outputFile = outputFile.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
+            // <dsname>, <defname> and <repformname> are the base names of the data file, the
+            // definition file and the template.
+            outputFile = outputFile.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
+            outputFile = outputFile.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
+            outputFile = outputFile.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
+            // GetFullPath makes a relative name absolute against the current working
+            // directory.
+            outputFile = System.IO.Path.GetFullPath(outputFile);
+
+            if (outputpdfFile != "")
+            {
+                outputpdfFile = outputpdfFile.Replace("<date>", dateString).Replace("<time>", timeString);
+                outputpdfFile = outputpdfFile.Replace("<year>", dateString.Substring(0, 4)).Replace("<month>", dateString.Substring(4, 2)).Replace("<day>", dateString.Substring(6, 2));
+                outputpdfFile = outputpdfFile.Replace("<hour>", timeString.Substring(0, 2)).Replace("<minute>", timeString.Substring(2, 2));
+                outputpdfFile = outputpdfFile.Replace("<second>", timeString.Substring(4, 2)).Replace("<ms>", timeString.Substring(6, 2));
+                outputpdfFile = outputpdfFile.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
+                outputpdfFile = outputpdfFile.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
+                outputpdfFile = outputpdfFile.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
+                outputpdfFile = outputpdfFile.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
+                outputpdfFile = System.IO.Path.GetFullPath(outputpdfFile);
+            }
+
+            if (outputPdfPath != "")
+            {
+                outputPdfPath = outputPdfPath.Replace("<date>", dateString).Replace("<time>", timeString);
+                outputPdfPath = outputPdfPath.Replace("<year>", dateString.Substring(0, 4)).Replace("<month>", dateString.Substring(4, 2)).Replace("<day>", dateString.Substring(6, 2));
+                outputPdfPath = outputPdfPath.Replace("<hour>", timeString.Substring(0, 2)).Replace("<minute>", timeString.Substring(2, 2));
+                outputPdfPath = outputPdfPath.Replace("<second>", timeString.Substring(4, 2)).Replace("<ms>", timeString.Substring(6, 2));
+                outputPdfPath = outputPdfPath.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
+                outputPdfPath = outputPdfPath.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
+                outputPdfPath = outputPdfPath.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
+                outputPdfPath = outputPdfPath.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
+                outputPdfPath = System.IO.Path.GetFullPath(outputPdfPath);
+            }
+
+            if (outputxpsFile != "")
+            {
+                outputxpsFile = outputxpsFile.Replace("<date>", dateString).Replace("<time>", timeString);
+                outputxpsFile = outputxpsFile.Replace("<year>", dateString.Substring(0, 4)).Replace("<month>", dateString.Substring(4, 2)).Replace("<day>", dateString.Substring(6, 2));
+                outputxpsFile = outputxpsFile.Replace("<hour>", timeString.Substring(0, 2)).Replace("<minute>", timeString.Substring(2, 2));
+                outputxpsFile = outputxpsFile.Replace("<second>", timeString.Substring(4, 2)).Replace("<ms>", timeString.Substring(6, 2));
+                outputxpsFile = outputxpsFile.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
+                outputxpsFile = outputxpsFile.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
+                outputxpsFile = outputxpsFile.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
+                outputxpsFile = outputxpsFile.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
+                outputxpsFile = System.IO.Path.GetFullPath(outputxpsFile);
+            }
+
+            if (outputfilePath == "Excel")
+            {
+                //テンプレートシートにCSVの内容をバインド//
+                directoryCreate(outputFile);
+                // The binder gets the built table plus the paging, sort and hidden-row
+                // settings, and writes outputFile from the template.
+                eDocuToolDataBinder.Excel.PageControl pc = new eDocuToolDataBinder.Excel.PageControl();
+                pc.DataSource = csvout;
+                pc.ChangingPageConditionString = pageBreakStr;
+                if (PageRowCount != 0)
+                {
+                    pc.ChangingPageRowCount = PageRowCount;
+                }
+                pc.sourceXlsxFileName = modelexcelfilePath;
+                pc.sourceXlsxSheetName = modelwordfilePath;
+                pc.outputXlsxFileName = outputFile;
+                pc.SortConditionString = sortStr;
+                pc.RowHiddenString = HiddenString;
+                pc.ImageDataBinding = true;
+                pc.ShapeTextDataBinding = true;
+                pc.SmartArtTextDataBinding = true;
+                pc.WordArtTextDataBinding = true;
+                pc.LinkURLDataBinding = true;
+                pc.ClearRowHidden = true;
+                pc.headerFooterBinding = true;
+
+                pc.DataBind();
+
+                // The binder reports when its row-break limit was exceeded. The run continues
+                // with a warning.
+                if (pc.row_break_max_over)
+                {
+                    Console.WriteLine(errorStrRead("rowBreakMaxOver"));
+                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("rowBreakMaxOver") + "\r\n";
+                }
+
+
+                Console.WriteLine(errorStrRead("dataOutputEnd"));
+                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("dataOutputEnd") + "\r\n";
+                if (FOutflg)
+                {
+
+                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "xlsx").Replace("{1}", outputFile));
+                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "xlsx").Replace("{1}", outputFile) + "\r\n";
+                }
+                if (OutPDFflag)
+                {
+                    // PDF, XPS, legacy and print output run only for the Enterprise edition.
+                    // Other editions only log that each requested output was skipped.
+                    if (editionstr == "Enterprise")
+                    {
+                        string outptmpfile;
+                        outptmpfile = outputFile;
+                        string excelRet = "";
+                        string excelMsg = "";
+                        string excelxlsRet = "";
+                        string excelxlsMsg = "";
+                        string excelxpsRet = "";
+                        string excelxpsMsg = "";
+                        string excelprintRet = "";
+                        string excelprintMsg = "";
+
+                        //.Net Framework 3.0以降のみの問題クリア処理
+                        if (FOutflg)
+                        {
+                            // When the main file is kept, conversions work on a temp copy
+                            // named "<name>_P.xlsx". The temp copy is deleted afterwards. With
+                            // no main file, the temp output file itself is converted and then
+                            // deleted.
+                            outptmpfile = System.IO.Path.GetTempPath() + new System.IO.FileInfo(outputFile).Name.Replace(".xlsx", "_P.xlsx");
+                            byte[] copydata = System.IO.File.ReadAllBytes(outputFile);
+                            System.IO.File.WriteAllBytes(outptmpfile, copydata);
+                        }
+
+                        if (outputpdfFile != "")
+                        {
+                            try
+                            {
+                                directoryCreate(outputpdfFile);
+                                moco.xlsxToXls(outptmpfile, outputpdfFile, out excelxlsRet, out excelxlsMsg);
+                                // The converter signals success with the return code "1". Any
+                                // other code, or an exception, is logged as a failure and does
+                                // not stop the other outputs.
+                                if (excelxlsRet == "1")
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "xls").Replace("{1}", outputpdfFile));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "xls").Replace("{1}", outputpdfFile) + "\r\n";
+                                }
+                                else
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XLS"));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XLS") + "\r\n";
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XLS"));
+                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XLS") + "\r\n";
+                            }
+                        }
+
+                        if (outputPdfPath != "")
+                        {
+                            try
+                            {
+                                directoryCreate(outputPdfPath);
+                                moco.xlsxToPdf(outptmpfile, outputPdfPath, "", 0, 0, null, out excelRet, out excelMsg);
+                                if (excelRet == "1")
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "pdf").Replace("{1}", outputPdfPath));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "pdf").Replace("{1}", outputPdfPath) + "\r\n";
+                                }
+                                else
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "PDF"));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "PDF") + "\r\n";
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "PDF"));
+                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "PDF") + "\r\n";
+                            }
+                        }
+                        if (outputxpsFile != "")
+                        {
+                            try
+                            {
+                                directoryCreate(outputxpsFile);
+                                moco.xlsxToXps(outptmpfile, outputxpsFile, "", 0, 0, null, out excelxpsRet, out excelxpsMsg);
+                                if (excelxpsRet == "1")
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "xps").Replace("{1}", outputxpsFile));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "xps").Replace("{1}", outputxpsFile) + "\r\n";
+                                }
+                                else
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XPS"));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XPS") + "\r\n";
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XPS"));
+                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XPS") + "\r\n";
+                            }
+                        }
+                        if (outputprinterstr != "")
+                        {
+                            try
+                            {
+
+                                Int32 xlscopies = 1;
+                                string xlscopiestr = "";
+                                string xlscopieshke = "";
+                                string xlsprinterstr = "";
+                                // This looks for a "<copies:n>" tag in any case and collects
+                                // the digits up to ">". Example: "Printer A<copies:3>" gives 3
+                                // copies and the printer "Printer A".
+                                for (int i = 0; i < outputprinterstr.Length; i++)
+                                {
+                                    if (outputprinterstr.Substring(i, 1) == "<")
+                                    {
+                                        // Substring(i, 8) throws if a "<" lies within eight
+                                        // characters of the end. The catch below then reports
+                                        // a print failure.
+                                        xlscopiestr = outputprinterstr.Substring(i, 8);
+                                        if (xlscopiestr.ToLower() == "<copies:")
+                                        {
+                                            for (int j = i + 8; j < outputprinterstr.Length; j++)
+                                            {
+                                                if (isNum(outputprinterstr.Substring(j, 1)))
+                                                {
+                                                    xlscopieshke = xlscopieshke + outputprinterstr.Substring(j, 1);
+                                                }
+                                                else
+                                                {
+                                                    if (outputprinterstr.Substring(j, 1) != ">")
+                                                    {
+                                                        i = j;
+                                                        xlscopiestr = "";
+                                                        xlscopieshke = "";
+                                                        break;
+                                                    }
+                                                    else
+                                                    {
+                                                        if (isNum(xlscopieshke))
+                                                        {
+                                                            xlscopiestr = xlscopiestr + xlscopieshke + ">";
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                                if (xlscopiestr != "")
+                                {
+                                    xlsprinterstr = outputprinterstr.Replace(xlscopiestr, "");
+                                }
+                                else
+                                {
+                                    xlsprinterstr = outputprinterstr;
+                                }
+
+                                if (xlscopieshke != "")
+                                {
+                                    xlscopies = Convert.ToInt32(xlscopieshke);
+                                }
+
+                                // The exact entry "<DefaultPrinter>" is replaced by the system
+                                // default printer name.
+                                if (xlsprinterstr == "<DefaultPrinter>")
+                                {
+                                    PrintDocument pd = new PrintDocument();
+                                    xlsprinterstr = xlsprinterstr.Replace("<DefaultPrinter>", pd.PrinterSettings.PrinterName);
+                                }
+
+                                // Any tags left in the name are removed, so that only the
+                                // printer name is compared against the installed printers.
+                                if (xlsprinterstr.Contains("<"))
+                                {
+                                    bool xlsfindflag = false;
+                                    for (int i = 0; i < xlsprinterstr.Length; i++)
+                                    {
+                                        if (xlsfindflag)
+                                        {
+                                            xlsfindflag = false;
+                                            i = 0;
+                                        }
+                                        if ((xlsprinterstr.Substring(i, 1)) == "<")
+                                        {
+                                            for (int j = i; j < xlsprinterstr.Length; j++)
+                                            {
+                                                if ((xlsprinterstr.Substring(j, 1)) == ">")
+                                                {
+                                                    xlsprinterstr = xlsprinterstr.Replace(xlsprinterstr.Substring(i, j - i + 1), "");
+                                                    xlsfindflag = true;
+                                                }
+                                                else if ((xlsprinterstr.Substring(j, 1)) == "<")
+                                                {
+                                                    i = j;
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+
+                                //Mod x64 Print Exception
+                                var xlsprinters = getPrinterList();
+                                bool xlsPrintFind = false;
+                                for (int i = 0; i < xlsprinters.Count; i++)
+                                {
+                                    if (xlsprinters[i].ToString() == xlsprinterstr)
+                                    {
+                                        xlsPrintFind = true;
+                                        break;
+                                    }
+                                }
+
+                                if (!xlsPrintFind)
+                                {
+                                    Console.WriteLine(errorStrRead("noPrinter"));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("noPrinter") + "\r\n";
+                                }
+
+                                moco.xlsxToPrinter(outptmpfile, xlsprinterstr, 0, 0, xlscopies, null, out excelprintRet, out excelprintMsg);
+                                if (excelprintRet == "1")
+                                {
+                                    Console.WriteLine(errorStrRead("printEnd").Replace("{0}", outputprinterstr));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printEnd").Replace("{0}", outputprinterstr) + "\r\n";
+                                }
+                                else
+                                {
+                                    Console.WriteLine(errorStrRead("printFail"));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printFail") + "\r\n";
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                Console.WriteLine(errorStrRead("printFail"));
+                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printFail") + "\r\n";
+                            }
+                        }
+                        // The temp file is deleted even when the main output is the temp file
+                        // itself.
+                        System.IO.File.Delete(outptmpfile);
+                    }
+                    else
+                    {
+                        if (outputpdfFile != "")
+                        {
+                            Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xls"));
+                            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xls") + "\r\n";
+                        }
+                        if (outputPdfPath != "")
+                        {
+                            Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "pdf"));
+                            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "pdf") + "\r\n";
+                        }
+                        if (outputxpsFile != "")
+                        {
+                            Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xps"));
+                            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xps") + "\r\n";
+                        }
+                        if (outputprinterstr != "")
+                        {
+                            Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorPrinter"));
+                            // Unlike the other lines, this log line has no trailing CRLF.
+                            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorPrinter");
+                        }
+                    }
+                }
+            }
+            else if (outputfilePath == "Word")
+            {
+                //テンプレートシートにCSVの内容をバインド//
+                directoryCreate(outputFile);
+                eDocuToolDataBinder.Word.PageControl pc = new eDocuToolDataBinder.Word.PageControl();
+                pc.DataSource = csvout;
+                pc.ChangingPageConditionString = pageBreakStr;
+                if (PageRowCount != 0)
+                {
+                    pc.ChangingPageRowCount = PageRowCount;
+                }
+                pc.sourceDocxFileName = modelexcelfilePath;
+                pc.outputDocxFileName = outputFile;
+                pc.ImageDataBinding = true;
+                pc.ShapeTextDataBinding = true;
+                pc.SmartArtTextDataBinding = true;
+                pc.WordArtTextDataBinding = true;
+                pc.DataBind();
+
+                Console.WriteLine(errorStrRead("dataOutputEnd"));
+                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("dataOutputEnd") + "\r\n";
+                if (FOutflg)
+                {
+                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "docx").Replace("{1}", outputFile));
+                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "docx").Replace("{1}", outputFile) + "\r\n";
+                }
+                if (OutPDFflag)
+                {
+                    if (editionstr == "Enterprise")
+                    {
+                        string outptmpfile;
+                        outptmpfile = outputFile;
+                        string wordRet = "";
+                        string wordMsg = "";
+                        string wordpdfRet = "";
+                        string wordpdfMsg = "";
+                        string wordxpsRet = "";
+                        string wordxpsMsg = "";
+                        string wordprintRet = "";
+                        string wordprintMsg = "";
+
+                        //.Net Framework 3.0以降のみの問題クリア処理
+                        if (FOutflg)
+                        {
+                            // This is the same temp-copy step as on the Excel side, with a
+                            // "_P.docx" suffix.
+                            outptmpfile = System.IO.Path.GetTempPath() + new System.IO.FileInfo(outputFile).Name.Replace(".docx", "_P.docx");
+                            byte[] copydata = System.IO.File.ReadAllBytes(outputFile);
+                            System.IO.File.WriteAllBytes(outptmpfile, copydata);
+                        }
+
+                        if (outputpdfFile != "")
+                        {
+                            try
+                            {
+                                directoryCreate(outputpdfFile);
+                                moco.docxToDoc(outptmpfile, outputpdfFile, out wordRet, out wordMsg);
+                                if (wordRet == "1")
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "doc").Replace("{1}", outputpdfFile));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "doc").Replace("{1}", outputpdfFile) + "\r\n";
+                                }
+                                else
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "DOC"));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "DOC") + "\r\n";
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "DOC"));
+                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "DOC") + "\r\n";
+                            }
+                        }
+
+                        if (outputPdfPath != "")
+                        {
+                            try
+                            {
+                                directoryCreate(outputPdfPath);
+                                moco.docxToPdf(outptmpfile, outputPdfPath, 0, 0, out wordpdfRet, out wordpdfMsg);
+                                if (wordpdfRet == "1")
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "pdf").Replace("{1}", outputPdfPath));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "pdf").Replace("{1}", outputPdfPath) + "\r\n";
+                                }
+                                else
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "PDF"));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "PDF") + "\r\n";
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "PDF"));
+                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "PDF") + "\r\n";
+                            }
+                        }
+                        if (outputxpsFile != "")
+                        {
+                            try
+                            {
+                                directoryCreate(outputxpsFile);
+                                moco.docxToXps(outptmpfile, outputxpsFile, 0, 0, out wordxpsRet, out wordxpsMsg);
+                                if (wordxpsRet == "1")
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "xps").Replace("{1}", outputxpsFile));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "xps").Replace("{1}", outputxpsFile) + "\r\n";
+                                }
+                                else
+                                {
+                                    Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XPS"));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XPS") + "\r\n";
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                Console.WriteLine(errorStrRead("fileCreateFail").Replace("{0}", "XPS"));
+                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreateFail").Replace("{0}", "XPS") + "\r\n";
+                            }
+                        }
+                        if (outputprinterstr != "")
+                        {
+                            try
+                            {
+
+                                Int32 wordcopies = 1;
+                                string wordcopiestr = "";
+                                string wordcopieshke = "";
+                                string wordprinterstr = "";
+                                // This is the same copies and printer-name parsing as on the
+                                // Excel side.
+                                for (int i = 0; i < outputprinterstr.Length; i++)
+                                {
+                                    if (outputprinterstr.Substring(i, 1) == "<")
+                                    {
+                                        wordcopiestr = outputprinterstr.Substring(i, 8);
+                                        if (wordcopiestr.ToLower() == "<copies:")
+                                        {
+                                            for (int j = i + 8; j < outputprinterstr.Length; j++)
+                                            {
+                                                if (isNum(outputprinterstr.Substring(j, 1)))
+                                                {
+                                                    wordcopieshke = wordcopieshke + outputprinterstr.Substring(j, 1);
+                                                }
+                                                else
+                                                {
+                                                    if (outputprinterstr.Substring(j, 1) != ">")
+                                                    {
+                                                        i = j;
+                                                        wordcopiestr = "";
+                                                        wordcopieshke = "";
+                                                        break;
+                                                    }
+                                                    else
+                                                    {
+                                                        if (isNum(wordcopieshke))
+                                                        {
+                                                            wordcopiestr = wordcopiestr + wordcopieshke + ">";
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                                if (wordcopiestr != "")
+                                {
+                                    wordprinterstr = outputprinterstr.Replace(wordcopiestr, "");
+                                }
+                                else
+                                {
+                                    wordprinterstr = outputprinterstr;
+                                }
+
+                                if (wordcopieshke != "")
+                                {
+                                    wordcopies = Convert.ToInt32(wordcopieshke);
+                                }
+
+                                if (wordprinterstr == "<DefaultPrinter>")
+                                {
+                                    PrintDocument pd = new PrintDocument();
+                                    wordprinterstr = wordprinterstr.Replace("<DefaultPrinter>", pd.PrinterSettings.PrinterName);
+                                }
+
+
+                                if (wordprinterstr.Contains("<"))
+                                {
+                                    bool wordfindflag = false;
+                                    for (int i = 0; i < wordprinterstr.Length; i++)
+                                    {
+                                        if (wordfindflag)
+                                        {
+                                            wordfindflag = false;
+                                            i = 0;
+                                        }
+                                        if ((wordprinterstr.Substring(i, 1)) == "<")
+                                        {
+                                            for (int j = i; j < wordprinterstr.Length; j++)
+                                            {
+                                                if ((wordprinterstr.Substring(j, 1)) == ">")
+                                                {
+                                                    wordprinterstr = wordprinterstr.Replace(wordprinterstr.Substring(i, j - i + 1), "");
+                                                    wordfindflag = true;
+                                                }
+                                                else if ((wordprinterstr.Substring(j, 1)) == "<")
+                                                {
+                                                    i = j;
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                                //Mod x64 Print Exception
+                                var wordprinters = getPrinterList();
+                                bool wordPrintFind = false;
+                                for (int i = 0; i < wordprinters.Count; i++)
+                                {
+                                    if (wordprinters[i].ToString() == wordprinterstr)
+                                    {
+                                        wordPrintFind = true;
+                                        break;
+                                    }
+                                }
+
+                                if (!wordPrintFind)
+                                {
+                                    Console.WriteLine(errorStrRead("noPrinter"));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("noPrinter") + "\r\n";
+                                }
+
+                                moco.docxToPrinter(outptmpfile, wordprinterstr, 0, 0, wordcopies, out wordprintRet, out wordprintMsg);
+                                if (wordprintRet == "1")
+                                {
+                                    Console.WriteLine(errorStrRead("printEnd").Replace("{0}", outputprinterstr));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printEnd").Replace("{0}", outputprinterstr) + "\r\n";
+                                }
+                                else
+                                {
+                                    Console.WriteLine(errorStrRead("printFail"));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printFail") + "\r\n";
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                Console.WriteLine(errorStrRead("printFail"));
+                                outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("printFail") + "\r\n";
+                            }
+                        }
+                        System.IO.File.Delete(outptmpfile);
+                    }
+                    else
+                    {
+                        if (outputpdfFile != "")
+                        {
+                            Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "doc"));
+                            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "doc") + "\r\n";
+                        }
+                        if (outputPdfPath != "")
+                        {
+                            Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "pdf"));
+                            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "pdf") + "\r\n";
+                        }
+                        if (outputxpsFile != "")
+                        {
+                            Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xps"));
+                            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xps") + "\r\n";
+                        }
+                        if (outputprinterstr != "")
+                        {
+                            Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorPrinter"));
+                            outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorPrinter");
+                        }
+                    }
+                }
+            }
+
+            // On success a log is written only in "All" mode. In "Error" mode a log is written
+            // only from the catch below.
+            if (logwritestr.ToLower() == "all")
+            {
+                logSave(outstring, LogSaveFilePath.Replace("<date>", dateString).Replace("<time>", timeString));
+            }
         }
 
         /// <summary>
@@ -1812,12 +1825,12 @@ namespace AlmeTo
             {
                 System.IO.Directory.CreateDirectory("log");
             }
-            if (System.IO.Directory.Exists("log\\"+System.DateTime.Now.ToString("yyyyMMdd")))
+            if (System.IO.Directory.Exists("log/"+System.DateTime.Now.ToString("yyyyMMdd")))
             {
             }
             else
             {
-                System.IO.Directory.CreateDirectory("log\\" + System.DateTime.Now.ToString("yyyyMMdd"));
+                System.IO.Directory.CreateDirectory("log/" + System.DateTime.Now.ToString("yyyyMMdd"));
             }
             System.IO.StreamWriter logfile
                 = new System.IO.StreamWriter("log\\" + System.DateTime.Now.ToString("yyyyMMdd") + "\\" + System.DateTime.Now.ToString("HHmmssffff") + ".log");
