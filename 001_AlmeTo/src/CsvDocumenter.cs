@@ -562,7 +562,7 @@ namespace AlmeTo
                 }
             }
 
-            if (args.Length == 2 || args.Length == 3)
+            if (args.Length == 2 || args.Length == 3 || args.Length == 4)
             {
                 if (args[1] != "")
                 {
