@@ -51,8 +51,7 @@ namespace eDocutool
         private List<XElement> links;
         private int nextRow;
         private int pageCount;
-        private int blockFirstRow;
-        private int blockLastRow;
+        private List<XElement> blockRows;
         private List<XElement> blockAnchors;
         private List<XElement> blockLinks;
         private HashSet<XElement> boundPictures;
@@ -108,6 +107,7 @@ namespace eDocutool
             pageCount = 0;
             row_break_max_over = false;
             boundPictures = new HashSet<XElement>();
+            blockRows = new List<XElement>();
             blockAnchors = new List<XElement>();
             blockLinks = new List<XElement>();
         }
@@ -255,6 +255,7 @@ namespace eDocutool
         private void Append(int first, int last)
         {
             int offset = nextRow - first;
+            blockRows = new List<XElement>();
             foreach (XElement row in templateRows.Where(r => RowNumber(r) >= first && RowNumber(r) <= last))
             {
                 XElement copy = new XElement(row);
@@ -262,6 +263,7 @@ namespace eDocutool
                 foreach (XElement c in copy.Elements(S + "c"))
                     c.SetAttributeValue("r", ColumnName(ColumnNumber((string)c.Attribute("r"))) + (RowNumber(row) + offset));
                 sheetData.Add(copy);
+                blockRows.Add(copy);
             }
             foreach (string merge in templateMerges.Where(m => InRows(RowOf(m.Split(':')[0]), first, last)))
                 merges.Add(string.Join(":", merge.Split(':').Select(a => ColumnName(ColumnNumber(a)) + (RowOf(a) + offset))));
@@ -294,14 +296,12 @@ namespace eDocutool
             }
             blockLinks = blockLinks.OrderBy(l => RowOf((string)l.Attribute("ref"))).ThenBy(l => ColumnNumber((string)l.Attribute("ref"))).ToList();
 
-            blockFirstRow = nextRow;
-            blockLastRow = nextRow + last - first;
-            nextRow = blockLastRow + 1;
+            nextRow += last - first + 1;
         }
 
         private IEnumerable<XElement> BlockCells()
         {
-            return sheetData.Elements(S + "row").Where(r => InRows(RowNumber(r), blockFirstRow, blockLastRow)).SelectMany(r => r.Elements(S + "c"));
+            return blockRows.SelectMany(r => r.Elements(S + "c"));
         }
 
         /// <summary>The text bodies of the block's shapes: WordArt (warped text) or plain shapes.</summary>

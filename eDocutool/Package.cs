@@ -126,8 +126,9 @@ namespace eDocutool
         internal string AddRelationship(string part, XElement like, string target)
         {
             XElement root = Relationships(part);
+            HashSet<string> ids = new HashSet<string>(root.Elements(Pr + "Relationship").Select(e => (string)e.Attribute("Id")));
             int n = 1;
-            while (root.Elements(Pr + "Relationship").Any(e => (string)e.Attribute("Id") == "rId" + n)) n++;
+            while (ids.Contains("rId" + n)) n++;
             XElement rel = new XElement(like);
             rel.SetAttributeValue("Id", "rId" + n);
             rel.SetAttributeValue("Target", (string)like.Attribute("TargetMode") == "External" ? target : Relative(part, target));
