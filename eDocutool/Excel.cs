@@ -152,7 +152,7 @@ namespace eDocutool
         {
             XElement cell = BlockCells().FirstOrDefault(c => Contains(CellText(c), name));
             if (cell == null) return false;
-            SetText(cell, ReplaceOnce(CellText(cell), Marker(name), value));
+            SetText(cell, Package.ReplaceOnce(CellText(cell), Marker(name), value));
             return true;
         }
 
@@ -193,7 +193,7 @@ namespace eDocutool
                 XAttribute address = rel != null && Contains((string)rel.Attribute("Target"), name) ? rel.Attribute("Target") : link.Attribute("location");
                 if (address != null && Contains(address.Value, name))
                 {
-                    address.Value = ReplaceOnce(address.Value, Marker(name), url);
+                    address.Value = Package.ReplaceOnce(address.Value, Marker(name), url);
                     return true;
                 }
             }
@@ -206,7 +206,7 @@ namespace eDocutool
             XElement text = worksheet.Element(S + "headerFooter") == null ? null
                 : worksheet.Element(S + "headerFooter").Elements().FirstOrDefault(e => Contains(e.Value, name));
             if (text == null) return false;
-            text.Value = ReplaceOnce(text.Value, Marker(name), value);
+            text.Value = Package.ReplaceOnce(text.Value, Marker(name), value);
             return true;
         }
 
@@ -383,12 +383,6 @@ namespace eDocutool
         private static string Marker(string name) { return "#" + name + "#"; }
 
         private static bool Contains(string text, string name) { return text != null && text.Contains(Marker(name)); }
-
-        private static string ReplaceOnce(string text, string marker, string value)
-        {
-            int i = text.IndexOf(marker, StringComparison.Ordinal);
-            return text.Substring(0, i) + value + text.Substring(i + marker.Length);
-        }
 
         private static bool InRows(int row, int first, int last) { return row >= first && row <= last; }
 

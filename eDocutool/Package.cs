@@ -195,6 +195,13 @@ namespace eDocutool
             return true;
         }
 
+        /// <summary>Replaces the first occurrence of marker in text.</summary>
+        internal static string ReplaceOnce(string text, string marker, string value)
+        {
+            int i = text.IndexOf(marker, StringComparison.Ordinal);
+            return text.Substring(0, i) + value + text.Substring(i + marker.Length);
+        }
+
         /// <summary>The a:p paragraphs of a DrawingML text body, each as its list of a:t elements.</summary>
         internal static IEnumerable<List<XElement>> DrawingParagraphs(XElement container)
         {

@@ -136,7 +136,7 @@ namespace eDocutool
                 if (fallback != null && !Package.ReplaceFirst(Paragraphs(fallback.Descendants(W + "p")), marker, value))
                 {
                     XAttribute path = fallback.Descendants(V + "textpath").Attributes("string").FirstOrDefault(a => a.Value.Contains(marker));
-                    if (path != null) path.Value = path.Value.Substring(0, path.Value.IndexOf(marker)) + value + path.Value.Substring(path.Value.IndexOf(marker) + marker.Length);
+                    if (path != null) path.Value = Package.ReplaceOnce(path.Value, marker, value);
                 }
                 return true;
             }
