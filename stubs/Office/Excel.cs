@@ -10,7 +10,8 @@ namespace Microsoft.Office.Interop.Excel
 
     public class ApplicationClass
     {
-        private string activePrinter = "";
+        private static readonly string startPrinter = OfficeHost.DefaultPrinter();
+        private string activePrinter = startPrinter;
         public Workbooks Workbooks { get; }
         public bool DisplayAlerts { get; set; }
         public bool Visible { get; set; }
@@ -20,7 +21,7 @@ namespace Microsoft.Office.Interop.Excel
         public string ActivePrinter
         {
             get { return activePrinter; }
-            set { activePrinter = value == activePrinter ? value : OfficeHost.CheckPrinter(value); }
+            set { activePrinter = value == startPrinter ? value : OfficeHost.CheckPrinter(value); }
         }
 
         public void Quit() { }

@@ -40,6 +40,13 @@ namespace Microsoft.Office.Interop
             }
         }
 
+        /// <summary>The system's default printer in Office's "name on port:" form, or "" when there is none.</summary>
+        internal static string DefaultPrinter()
+        {
+            string name = new System.Drawing.Printing.PrinterSettings().PrinterName;
+            return string.IsNullOrEmpty(name) ? "" : name + " on Ne00:";
+        }
+
         /// <summary>Accepts "name on port:" for an installed printer only, as Office does.</summary>
         internal static string CheckPrinter(string value)
         {

@@ -16,7 +16,8 @@ namespace Microsoft.Office.Interop.Word
 
     public class _Application
     {
-        private string activePrinter = "";
+        private static readonly string startPrinter = OfficeHost.DefaultPrinter();
+        private string activePrinter = startPrinter;
         public WdAlertLevel DisplayAlerts { get; set; }
         public bool Visible { get; set; }
         public bool ShowWindowsInTaskbar { get; set; }
@@ -27,7 +28,7 @@ namespace Microsoft.Office.Interop.Word
         public string ActivePrinter
         {
             get { return activePrinter; }
-            set { activePrinter = value == activePrinter ? value : OfficeHost.CheckPrinter(value); }
+            set { activePrinter = value == startPrinter ? value : OfficeHost.CheckPrinter(value); }
         }
 
         public void Quit(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument) { }

@@ -132,7 +132,7 @@ namespace CsvDocumenter.Tests
         }
 
         [Fact]
-        public void Moconv_turns_docx_into_pdf_and_doc()
+        public void Moconv_turns_docx_into_pdf_and_doc_and_prints_it()
         {
             string folder = Report.Folder();
             string result, message;
@@ -141,6 +141,8 @@ namespace CsvDocumenter.Tests
             new moconv().docxToDoc(Report.Data("report.docx"), Path.Combine(folder, "r.doc"), out result, out message);
             Assert.Equal("1", result);
             Assert.True(new FileInfo(Path.Combine(folder, "r.pdf")).Length > 0 && new FileInfo(Path.Combine(folder, "r.doc")).Length > 0);
+            new moconv().docxToPrinter(Report.Data("report.docx"), "PDF", 0, 0, 1, out result, out message);
+            Assert.Equal("1", result);
             new moconv().docxToPdf(Path.Combine(folder, "none.docx"), Path.Combine(folder, "n.pdf"), 0, 0, out result, out message);
             Assert.Equal("9", result);
         }
