@@ -12,11 +12,9 @@ namespace Microsoft.Office.Interop.Excel
     {
         private static readonly string startPrinter = OfficeHost.DefaultPrinter();
         private string activePrinter = startPrinter;
-        public Workbooks Workbooks { get; }
+        public Workbooks Workbooks { get; } = new Workbooks();
         public bool DisplayAlerts { get; set; }
         public bool Visible { get; set; }
-
-        public ApplicationClass() { Workbooks = new Workbooks(this); }
 
         public string ActivePrinter
         {
@@ -29,9 +27,6 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Workbooks
     {
-        private readonly ApplicationClass application;
-        internal Workbooks(ApplicationClass application) { this.application = application; }
-
         public Workbook Open(string Filename, object UpdateLinks, object ReadOnly, object Format, object Password, object WriteResPassword,
             object IgnoreReadOnlyRecommended, object Origin, object Delimiter, object Editable, object Notify, object Converter,
             object AddToMru, object Local, object CorruptLoad)
