@@ -1708,9 +1708,9 @@ namespace AlmeTo
                         {
                             throw new Exception(errorStrRead("expressionStringError"));
                         }
-                        // String.Replace changes every identical occurrence of "first*last" in one
-                        // step.
-                        expressionWork = expressionWork.Replace(first + "*" + last, Convert.ToString(Convert.ToDecimal(first) * Convert.ToDecimal(last)));
+                        // Only this occurrence of "first*last" is replaced, so the same text inside a
+                        // longer number elsewhere stays as it is.
+                        expressionWork = expressionWork.Substring(0, i - first.Length) + Convert.ToString(Convert.ToDecimal(first) * Convert.ToDecimal(last)) + expressionWork.Substring(i + last.Length + 1);
                         i = -1;
                     }
                     else if (expressionWork.Substring(i, 1) == "/")
@@ -1733,7 +1733,7 @@ namespace AlmeTo
                         {
                             throw new Exception(errorStrRead("expressionStringError"));
                         }
-                        expressionWork = expressionWork.Replace(first + "/" + last, Convert.ToString(Convert.ToDecimal(first) / Convert.ToDecimal(last)));
+                        expressionWork = expressionWork.Substring(0, i - first.Length) + Convert.ToString(Convert.ToDecimal(first) / Convert.ToDecimal(last)) + expressionWork.Substring(i + last.Length + 1);
                         i = -1;
                     }
                 }
@@ -1744,7 +1744,8 @@ namespace AlmeTo
                         string first = "";
                         int firstCount = 1;
                         // For "+", the left operand may include a "-", so that "-2+5" is read as
-                        // -2 plus 5.
+                        // -2 plus 5. The right operand may start with the "-" of a negative
+                        // product, as in "1+-6".
                         while ((i - firstCount >= 0) && ((isNum(expressionWork.Substring(i - firstCount, 1)) || expressionWork.Substring(i - firstCount, 1) == "-") || (firstCount != 1 && expressionWork.Substring(i - firstCount, 1) == ".")))
                         {
                             first = expressionWork.Substring(i - firstCount, 1) + first;
@@ -1752,7 +1753,7 @@ namespace AlmeTo
                         }
                         string last = "";
                         int lastCount = 1;
-                        while (((i + lastCount) < expressionWork.Length) && (isNum(expressionWork.Substring(i + lastCount, 1)) || (lastCount != 1 && expressionWork.Substring(i + lastCount, 1) == ".")))
+                        while (((i + lastCount) < expressionWork.Length) && (isNum(expressionWork.Substring(i + lastCount, 1)) || (lastCount == 1 && expressionWork.Substring(i + lastCount, 1) == "-") || (lastCount != 1 && expressionWork.Substring(i + lastCount, 1) == ".")))
                         {
                             last = last + expressionWork.Substring(i + lastCount, 1);
                             lastCount++;
@@ -1761,21 +1762,22 @@ namespace AlmeTo
                         {
                             throw new Exception(errorStrRead("expressionStringError"));
                         }
-                        expressionWork = expressionWork.Replace(first + "+" + last, Convert.ToString(Convert.ToDecimal(first) + Convert.ToDecimal(last)));
+                        expressionWork = expressionWork.Substring(0, i - first.Length) + Convert.ToString(Convert.ToDecimal(first) + Convert.ToDecimal(last)) + expressionWork.Substring(i + last.Length + 1);
                         i = -1;
                     }
                     else if (expressionWork.Substring(i, 1) == "-" && i != 0)
                     {
                         string first = "";
                         int firstCount = 1;
-                        while ((i - firstCount >= 0) && (isNum(expressionWork.Substring(i - firstCount, 1)) || (firstCount != 1 && expressionWork.Substring(i - firstCount, 1) == ".")))
+                        // As for "+", so that "-5-3" is read as -5 minus 3.
+                        while ((i - firstCount >= 0) && ((isNum(expressionWork.Substring(i - firstCount, 1)) || expressionWork.Substring(i - firstCount, 1) == "-") || (firstCount != 1 && expressionWork.Substring(i - firstCount, 1) == ".")))
                         {
                             first = expressionWork.Substring(i - firstCount, 1) + first;
                             firstCount++;
                         }
                         string last = "";
                         int lastCount = 1;
-                        while (((i + lastCount) < expressionWork.Length) && (isNum(expressionWork.Substring(i + lastCount, 1)) || (lastCount != 1 && expressionWork.Substring(i + lastCount, 1) == ".")))
+                        while (((i + lastCount) < expressionWork.Length) && (isNum(expressionWork.Substring(i + lastCount, 1)) || (lastCount == 1 && expressionWork.Substring(i + lastCount, 1) == "-") || (lastCount != 1 && expressionWork.Substring(i + lastCount, 1) == ".")))
                         {
                             last = last + expressionWork.Substring(i + lastCount, 1);
                             lastCount++;
@@ -1784,7 +1786,7 @@ namespace AlmeTo
                         {
                             throw new Exception(errorStrRead("expressionStringError"));
                         }
-                        expressionWork = expressionWork.Replace(first + "-" + last, Convert.ToString(Convert.ToDecimal(first) - Convert.ToDecimal(last)));
+                        expressionWork = expressionWork.Substring(0, i - first.Length) + Convert.ToString(Convert.ToDecimal(first) - Convert.ToDecimal(last)) + expressionWork.Substring(i + last.Length + 1);
                         i = -1;
                     }
                 }

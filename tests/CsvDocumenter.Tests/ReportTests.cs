@@ -130,15 +130,17 @@ namespace CsvDocumenter.Tests
         public void Calculator_keeps_precedence_brackets_and_signs()
         {
             string dir = Report.Folder();
-            File.WriteAllText(Path.Combine(dir, "data.csv"), "1,2,3,-3\r\n");
+            File.WriteAllText(Path.Combine(dir, "data.csv"), "1,2,3,-3,12,34\r\n");
             Report.Definition(dir,
                 new[] { new[] { "InputCSVFile", "data.csv", "", "", "utf-8" }, new[] { "InputExcelFile", Template, "帳票" }, new[] { "OutputExcelFile", "out.xlsx" } },
-                new[] { new[] { "[1]+[2]*[3]", "Qty", "decimal" }, new[] { "([1]+[2])*[3]", "Amount", "decimal" }, new[] { "[1]-[4]", "Total", "decimal" } });
+                new[] {
+                    new[] { "[1]+[2]*[3]", "Qty", "decimal" }, new[] { "([1]+[2])*[3]", "Amount", "decimal" }, new[] { "[1]-[4]", "Total", "decimal" },
+                    new[] { "[2]*[3]+[5]*[6]", "Name", "decimal" }, new[] { "[1]-[3]-[6]", "Title", "decimal" }, new[] { "[1]-[2]*[4]", "Day", "decimal" } });
 
             Report.Run(dir, "Express", "Error", "def.xml");
 
             AlmeTo.eCapture sheet = Report.Sheet(Path.Combine(dir, "out.xlsx"), "帳票");
-            Assert.Equal(new[] { "7", "9", "4" }, new[] { "B3", "D3", "B6" }.Select(sheet.captureCell));
+            Assert.Equal(new[] { "7", "9", "4", "414", "-36", "7" }, new[] { "B3", "D3", "B6", "A3", "A1", "C3" }.Select(sheet.captureCell));
         }
 
         [Fact]
