@@ -2024,9 +2024,8 @@ namespace AlmeTo
                 for (int i = 0; i < csvHeadRowCount; i++)
                 {
                     posCR = 0;
-                    posCR = Data.IndexOf("\r\n");
-                    // Each skip cuts after the "\r" of the next CRLF, so the next line keeps a
-                    // leading "\n".
+                    posCR = Data.IndexOf("\n");
+                    // Each skip cuts after the next "\n", so LF and CRLF line ends both work.
                     Data = Data.Substring(posCR + 1);
                 }
                 columnNameFlg = false;
@@ -2074,10 +2073,10 @@ namespace AlmeTo
                     f = Data.Substring(p, s - p + 1);
                     f = f.Substring(1, f.Length - 2).Replace("\"\"", "\""); s++;
                     // Text after the closing quote, up to the next comma or newline, is appended
-                    // as it is.
+                    // as it is, less the "\r" of a CRLF line end.
                     while (s < len && Data[s] != ',' && Data[s] != '\n')
                     {
-                        f = f + Data[s];
+                        if (Data[s] != '\r') f = f + Data[s];
                         s++;
                     }
                 }
@@ -2211,7 +2210,7 @@ namespace AlmeTo
                 for (int i = 0; i < csvHeadRowCount; i++)
                 {
                     posCR = 0;
-                    posCR = Data.IndexOf("\r\n");
+                    posCR = Data.IndexOf("\n");
                     Data = Data.Substring(posCR + 1);
                 }
                 columnNameFlg = false;
@@ -2256,7 +2255,7 @@ namespace AlmeTo
                     f = f.Substring(1, f.Length - 2).Replace("\"\"", "\""); s++;
                     while (s < len && Data[s] != '\t' && Data[s] != '\n')
                     {
-                        f = f + Data[s];
+                        if (Data[s] != '\r') f = f + Data[s];
                         s++;
                     }
                 }

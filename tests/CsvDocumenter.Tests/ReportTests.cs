@@ -64,6 +64,27 @@ namespace CsvDocumenter.Tests
         }
 
         [Fact]
+        public void Header_lines_and_quoted_last_fields_are_read_at_lf_and_crlf_line_ends()
+        {
+            string dir = Report.Folder();
+            foreach (string[] input in new[] {
+                new[] { "InputCSVFile", "data.csv", "title,name\nK1,apple\nK1,pear\n", "1" },
+                new[] { "InputCSVFile", "data.csv", "K1,\"apple\"\r\nK1,\"pear\"\r\n" },
+                new[] { "InputTSVFile", "data.tsv", "K1\t\"apple\"\r\nK1\t\"pear\"\r\n" } })
+            {
+                File.WriteAllText(Path.Combine(dir, input[1]), input[2]);
+                Report.Definition(dir,
+                    new[] { new[] { input[0], input[1], "", "", "utf-8", input.Length > 3 ? input[3] : "" }, new[] { "InputExcelFile", Template, "帳票" }, new[] { "OutputExcelFile", "out.xlsx" } },
+                    new[] { new[] { "[1]", "Title", "string" }, new[] { "[2]", "Name", "string" } });
+
+                Report.Run(dir, "Express", "Error", "def.xml");
+
+                AlmeTo.eCapture sheet = Report.Sheet(Path.Combine(dir, "out.xlsx"), "帳票");
+                Assert.Equal(new[] { "K1", "apple", "pear" }, new[] { "A1", "A3", "A4" }.Select(sheet.captureCell));
+            }
+        }
+
+        [Fact]
         public void Word_template_gives_a_docx_with_each_rows_values()
         {
             string dir = Report.Folder();
