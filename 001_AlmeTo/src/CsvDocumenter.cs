@@ -1189,6 +1189,9 @@ namespace AlmeTo
                                                         if (isNum(xlscopieshke))
                                                         {
                                                             xlscopiestr = xlscopiestr + xlscopieshke + ">";
+                                                            // The tag is complete, so nothing after it is read.
+                                                            i = outputprinterstr.Length;
+                                                            break;
                                                         }
                                                     }
                                                 }
@@ -1473,6 +1476,9 @@ namespace AlmeTo
                                                         if (isNum(wordcopieshke))
                                                         {
                                                             wordcopiestr = wordcopiestr + wordcopieshke + ">";
+                                                            // The tag is complete, so nothing after it is read.
+                                                            i = outputprinterstr.Length;
+                                                            break;
                                                         }
                                                     }
                                                 }

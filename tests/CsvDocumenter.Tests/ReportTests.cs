@@ -114,7 +114,7 @@ namespace CsvDocumenter.Tests
                 new[] {
                     new[] { "InputCSVFile", "data.csv", "", "", "utf-8" }, new[] { "InputExcelFile", Template, "帳票" },
                     new[] { "OutputExcelFile", "out.xlsx" }, new[] { "OutputExcel2003File", "out.xls" }, new[] { "OutputPdfFile", "out.pdf" },
-                    new[] { "OutputXPSFile", "out.xps" }, new[] { "OutputPrinter", "PDF<copies:2>" } },
+                    new[] { "OutputXPSFile", "out.xps" }, new[] { "OutputPrinter", "<copies:2>PDF" } },
                 new[] { new[] { "[1]", "Title", "string" }, new[] { "[2]", "Name", "string" }, new[] { "[3]", "Qty", "decimal" } });
 
             string express = Report.Run(dir, "Express", "Error", "def.xml");
@@ -124,26 +124,32 @@ namespace CsvDocumenter.Tests
             Assert.Contains("Printing needs the Enterprise edition.", express);
             Assert.False(File.Exists(Path.Combine(dir, "out.pdf")));
 
-            int printed = CompletedJobs();
+            string[] printed = CompletedJobs();
             string enterprise = Report.Run(dir, "Enterprise", "Error", "def.xml");
             Assert.Contains("Created the xls file: " + Path.Combine(dir, "out.xls"), enterprise);
             Assert.Contains("Created the pdf file: " + Path.Combine(dir, "out.pdf"), enterprise);
             Assert.Equal("%PDF", Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(dir, "out.pdf")), 0, 4));
             Assert.True(new FileInfo(Path.Combine(dir, "out.xls")).Length > 0);
             Assert.Contains("Failed to create the XPS file.", enterprise);
-            Assert.Contains("Printed to PDF<copies:2>.", enterprise);
-            for (int wait = 0; wait < 30 && CompletedJobs() == printed; wait++)
+            Assert.Contains("Printed to <copies:2>PDF.", enterprise);
+            for (int wait = 0; wait < 30 && CompletedJobs().Length == printed.Length; wait++)
                 System.Threading.Thread.Sleep(1000);
-            Assert.Equal(printed + 1, CompletedJobs());
+            string job = CompletedJobs().Except(printed).Single();
+            Assert.Contains("copies (integer) = 2", Output("ipptool", "-tv ipp://localhost/jobs/" + job.Substring(4) + " get-job-attributes.test"));
         }
 
-        static int CompletedJobs()
+        static string[] CompletedJobs()
         {
-            using (Process p = Process.Start(new ProcessStartInfo("lpstat", "-W completed -o PDF") { UseShellExecute = false, RedirectStandardOutput = true }))
+            return Output("lpstat", "-W completed -o PDF").Split('\n').Where(l => l.StartsWith("PDF-")).Select(l => l.Split(' ')[0]).ToArray();
+        }
+
+        static string Output(string program, string arguments)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
             {
-                string jobs = p.StandardOutput.ReadToEnd();
+                string output = p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
-                return jobs.Split('\n').Count(l => l.StartsWith("PDF-"));
+                return output;
             }
         }
 
