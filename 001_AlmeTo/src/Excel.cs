@@ -672,10 +672,10 @@ namespace AlmeTo
                                             {
                                                 if (sourceDataTable.Columns[col].DataType == typeof(System.DateTime))
                                                 {
-                                                    // A DateTime equal to DateTime(0), which is
-                                                    // 0001-01-01 00:00, is written as an empty string
-                                                    // instead of a date.
-                                                    if (Convert.ToDateTime(sourceDataTable.Rows[row][col]) == new DateTime(0))
+                                                    // A null or a DateTime equal to DateTime(0),
+                                                    // which is 0001-01-01 00:00, is written as an
+                                                    // empty string instead of a date.
+                                                    if (sourceDataTable.Rows[row][col] == DBNull.Value || Convert.ToDateTime(sourceDataTable.Rows[row][col]) == new DateTime(0))
                                                     {
                                                         blnWriteOK = edoc.setFieldData(sourceDataTable.Columns[col].ColumnName, "");
                                                     }
@@ -948,7 +948,7 @@ namespace AlmeTo
                         outputXlsxFileName = edoc.OutFilePath;
                         row_break_max_over = edoc.row_break_max_over;
                     }
-                    catch (System.FieldAccessException ex)
+                    catch (System.Exception ex)
                     {
                         throw new eDocuToolDataBinderException(ex.Message);
                     }
@@ -1331,8 +1331,8 @@ namespace AlmeTo
                                         if (blnWriteOK == false)
                                         {
                                             // Unlike the detail rows, header dates are written
-                                            // without the DateTime(0) check.
-                                            if (sourceHeaderDataTable.Columns[col].DataType == typeof(System.DateTime)) { blnWriteOK = edoc.setFieldData(sourceHeaderDataTable.Columns[col].ColumnName, Convert.ToDateTime(sourceHeaderDataTable.Rows[row][col])); }
+                                            // without the DateTime(0) check; a null is blank.
+                                            if (sourceHeaderDataTable.Columns[col].DataType == typeof(System.DateTime)) { blnWriteOK = sourceHeaderDataTable.Rows[row][col] == DBNull.Value ? edoc.setFieldData(sourceHeaderDataTable.Columns[col].ColumnName, "") : edoc.setFieldData(sourceHeaderDataTable.Columns[col].ColumnName, Convert.ToDateTime(sourceHeaderDataTable.Rows[row][col])); }
                                         }
                                         //論理値はの場合true
                                         if (blnWriteOK == false)
@@ -1458,7 +1458,7 @@ namespace AlmeTo
                                         {
                                             if (sourceDataTable.Columns[col].DataType == typeof(System.DateTime))
                                             {
-                                                if(Convert.ToDateTime(sourceDataTable.Rows[row][col])==new DateTime(0))
+                                                if(sourceDataTable.Rows[row][col] == DBNull.Value || Convert.ToDateTime(sourceDataTable.Rows[row][col])==new DateTime(0))
                                                 {
                                                     blnWriteOK = edoc.setFieldData(sourceDataTable.Columns[col].ColumnName, "");
                                                 }
@@ -2834,13 +2834,13 @@ namespace AlmeTo
                         {
                             try
                             {
-                                // A failed copy is ignored here; the output path is still returned
-                                // below as if the copy had worked.
+                                // A failed copy ends the binding with the binder's exception, and
+                                // the page files are kept.
                                 lastfileInfo.CopyTo(after.FullName, true);
                             }
                             catch
                             {
-
+                                throw;
                             }
                         }
 

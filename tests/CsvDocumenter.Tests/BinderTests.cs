@@ -51,19 +51,36 @@ namespace CsvDocumenter.Tests
         }
 
         [Fact]
-        public void A_missing_template_or_sheet_is_the_binders_error()
+        public void A_missing_template_sheet_or_output_folder_is_the_binders_error()
         {
             DataTable table = new DataTable();
             table.Columns.Add("Name");
             table.Rows.Add("N1");
-            foreach (string[] source in new[] { new[] { "none.xlsx", "P" }, new[] { Report.Data("plain.xlsx"), "none" } })
+            string output = Path.Combine(Report.Folder(), "x.xlsx");
+            foreach (string[] source in new[] { new[] { "none.xlsx", "P", output }, new[] { Report.Data("plain.xlsx"), "none", output }, new[] { Report.Data("plain.xlsx"), "P", Path.Combine(output, "x.xlsx") } })
             {
                 var pc = new eDocuToolDataBinder.Excel.PageControl
                 {
-                    DataSource = table, sourceXlsxFileName = source[0], sourceXlsxSheetName = source[1], outputXlsxFileName = Path.Combine(Report.Folder(), "x.xlsx")
+                    DataSource = table, sourceXlsxFileName = source[0], sourceXlsxSheetName = source[1], outputXlsxFileName = source[2]
                 };
                 Assert.StartsWith("eDocuToolDataBinderException : ", Assert.ThrowsAny<ApplicationException>(() => pc.DataBind()).Message);
             }
+        }
+
+        [Fact]
+        public void PageControl_leaves_a_null_date_blank()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Name", typeof(DateTime));
+            table.Rows.Add(DBNull.Value);
+            table.Rows.Add(new DateTime(2026, 1, 6));
+            string output = Path.Combine(Report.Folder(), "dates.xlsx");
+            new eDocuToolDataBinder.Excel.PageControl
+            {
+                DataSource = table, ChangingPageRowCount = 1, sourceXlsxFileName = Report.Data("plain.xlsx"), sourceXlsxSheetName = "P", outputXlsxFileName = output
+            }.DataBind();
+
+            Assert.Equal(new[] { "", new DateTime(2026, 1, 6).ToOADate().ToString() }, new[] { "A1", "A2" }.Select(Report.Sheet(output, "P").captureCell));
         }
 
         [Fact]
@@ -90,9 +107,11 @@ namespace CsvDocumenter.Tests
         {
             DataTable header = new DataTable(), detail = new DataTable(), footer = new DataTable();
             header.Columns.Add("Title");
+            header.Columns.Add("Day", typeof(DateTime));
             header.Rows.Add("Lines");
             detail.Columns.Add("Name");
             detail.Columns.Add("Qty", typeof(decimal));
+            detail.Columns.Add("Day", typeof(DateTime));
             for (int i = 1; i <= 3; i++) detail.Rows.Add("Item" + i, i);
             footer.Columns.Add("Total", typeof(decimal));
             footer.Rows.Add(6m);
@@ -106,7 +125,7 @@ namespace CsvDocumenter.Tests
             lc.DataBind();
 
             eCapture sheet = Report.Sheet(output, "帳票");
-            Assert.Equal(new[] { "Lines", "Item1", "Item2", "Item3", "2", "6" }, new[] { "A1", "A3", "A4", "A5", "B4", "B8" }.Select(sheet.captureCell));
+            Assert.Equal(new[] { "Lines", "Item1", "Item2", "Item3", "2", "", "6" }, new[] { "A1", "A3", "A4", "A5", "B4", "C4", "B8" }.Select(sheet.captureCell));
         }
 
         [Fact]
