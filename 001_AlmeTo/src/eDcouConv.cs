@@ -587,6 +587,10 @@ namespace AlmeTo
 											oTo		= Convert.ToInt32(dr["OUTPUT_PRT_ENDPAGE"]);
 										}
 									}
+									if(oFrom != m_objOpt && oTo != m_objOpt)
+									{
+										eRangeOut	= Word.WdPrintOutRange.wdPrintFromTo;
+									}
 									string wkDefaultPrinter	= wordApp.ActivePrinter;
 									wordApp.ActivePrinter	= checkPrinterName(dr["OUTPUT_PRT_PRINTERNAME"].ToString() , createPrinterList(getPrinterList()) );
 									// The document is selected before PrintOut is called.
@@ -631,6 +635,10 @@ namespace AlmeTo
 										{
 											oTo		= Convert.ToInt32(dr["OUTPUT_XDW_ENDPAGE"]);
 										}
+									}
+									if(oFrom != m_objOpt && oTo != m_objOpt)
+									{
+										eRangeOut	= Word.WdPrintOutRange.wdPrintFromTo;
 									}
 									string wkDefaultPrinter	= wordApp.ActivePrinter;
 									string printer	= checkPrinterName("DocuWorks Printer" , createPrinterList(getPrinterList()) );
@@ -719,8 +727,8 @@ namespace AlmeTo
 										}
 									}
 									// The range is applied only when both the start and end pages
-									// are parsed. These values feed the PrintOut settings, while
-									// ExportAsFixedFormat below always uses wdExportAllDocument.
+									// are parsed. These values feed the PrintOut settings and the
+									// export range of ExportAsFixedFormat below.
 									if(pageFrom != m_objOpt && pageTo != m_objOpt)
 									{
 										//印刷範囲（開始ページから終了ページまで）
@@ -730,6 +738,9 @@ namespace AlmeTo
 										oFrom		= pageFrom;
 										//終了ページを指定。
 										oTo			= pageTo;
+										eRange		= Word.WdExportRange.wdExportFromTo;
+										iStartPage	= (int)pageFrom;
+										iEndPage	= (int)pageTo;
 									}
 
 									try
@@ -822,6 +833,9 @@ namespace AlmeTo
 										oFrom		= pageFrom;
 										//終了ページを指定。
 										oTo			= pageTo;
+										eRange		= Word.WdExportRange.wdExportFromTo;
+										iStartPage	= (int)pageFrom;
+										iEndPage	= (int)pageTo;
 									}
 									try
 									{
@@ -883,6 +897,8 @@ namespace AlmeTo
 					}
 					catch
 					{
+						convertResult				= "9";
+						dr["RESULT"]				= "9";
 					}
 				}
 				finally

@@ -18,15 +18,20 @@ namespace Microsoft.Office.Interop
             return Path.GetFullPath(path);
         }
 
-        /// <summary>Converts with LibreOffice ("pdf", "xls", "doc") and puts the result at outputPath.</summary>
-        internal static void Convert(string inputPath, string format, string outputPath)
+        /// <summary>
+        /// Converts with LibreOffice ("pdf", "xls", "doc") and puts the result at outputPath; with
+        /// pages ("2-3"), LibreOffice's export filter (e.g. "writer_pdf_Export") exports only those.
+        /// </summary>
+        internal static void Convert(string inputPath, string format, string outputPath, string filter = null, string pages = null)
         {
             string work = Path.Combine(Path.GetTempPath(), "officehost" + Path.GetRandomFileName().Replace(".", ""));
             Directory.CreateDirectory(work);
             try
             {
                 // A fresh profile per call, so that calls never share one.
-                Run("soffice", "--headless -env:UserInstallation=file://" + work + "/profile --convert-to " + format
+                string target = pages == null ? format
+                    : "'" + format + ":" + filter + ":{\"PageRange\":{\"type\":\"string\",\"value\":\"" + pages + "\"}}'";
+                Run("soffice", "--headless -env:UserInstallation=file://" + work + "/profile --convert-to " + target
                     + " --outdir \"" + work + "\" \"" + inputPath + "\"");
                 string result = Path.Combine(work, Path.GetFileNameWithoutExtension(inputPath) + "." + format);
                 if (!File.Exists(result))

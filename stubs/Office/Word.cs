@@ -6,7 +6,7 @@ namespace Microsoft.Office.Interop.Word
     public enum WdAlertLevel { wdAlertsNone = 0 }
     public enum WdExportFormat { wdExportFormatPDF = 17, wdExportFormatXPS = 18 }
     public enum WdExportOptimizeFor { wdExportOptimizeForPrint = 0 }
-    public enum WdExportRange { wdExportAllDocument = 0 }
+    public enum WdExportRange { wdExportAllDocument = 0, wdExportFromTo = 3 }
     public enum WdExportItem { wdExportDocumentContent = 0 }
     public enum WdExportCreateBookmarks { wdExportCreateWordBookmarks = 2 }
     public enum WdPrintOutRange { wdPrintAllDocument = 0, wdPrintFromTo = 3 }
@@ -82,7 +82,7 @@ namespace Microsoft.Office.Interop.Word
         {
             if (ExportFormat == WdExportFormat.wdExportFormatXPS)
                 throw new NotSupportedException("XPS output is not available here.");
-            OfficeHost.Convert(path, "pdf", OutputFileName);
+            OfficeHost.Convert(path, "pdf", OutputFileName, "writer_pdf_Export", Range == WdExportRange.wdExportFromTo ? From + "-" + To : null);
         }
 
         public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument) { }

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using AlmeTo;
 using Xunit;
@@ -9,6 +10,7 @@ using Xunit;
 namespace CsvDocumenter.Tests
 {
     /// <summary>The public binder classes of Excel.cs and moconv, called as a program calls them.</summary>
+    [Collection("report")]
     public class BinderTests
     {
         static string Texts(XDocument part)
@@ -151,19 +153,45 @@ namespace CsvDocumenter.Tests
         }
 
         [Fact]
-        public void Moconv_turns_docx_into_pdf_and_doc_and_prints_it()
+        public void Moconv_turns_docx_into_pdf_and_doc_and_prints_it_whole_or_by_pages()
         {
             string folder = Report.Folder();
             string result, message;
-            new moconv().docxToPdf(Report.Data("report.docx"), Path.Combine(folder, "r.pdf"), 0, 0, out result, out message);
+            DataTable table = new DataTable();
+            table.Columns.Add("Code");
+            table.Rows.Add("C1");
+            table.Rows.Add("C2");
+            string docx = Path.Combine(folder, "two.docx");
+            new eDocuToolDataBinder.Word.PageControl { DataSource = table, ChangingPageRowCount = 1, sourceDocxFileName = Report.Data("report.docx"), outputDocxFileName = docx }.DataBind();
+            Func<string, int> pages = pdf => Regex.Matches(File.ReadAllText(pdf), @"/Type\s*/Page[^s]").Count;
+
+            new moconv().docxToPdf(docx, Path.Combine(folder, "r.pdf"), 0, 0, out result, out message);
             Assert.Equal("1", result);
-            new moconv().docxToDoc(Report.Data("report.docx"), Path.Combine(folder, "r.doc"), out result, out message);
+            Assert.Equal(2, pages(Path.Combine(folder, "r.pdf")));
+            new moconv().docxToPdf(docx, Path.Combine(folder, "p2.pdf"), 2, 2, out result, out message);
             Assert.Equal("1", result);
-            Assert.True(new FileInfo(Path.Combine(folder, "r.pdf")).Length > 0 && new FileInfo(Path.Combine(folder, "r.doc")).Length > 0);
-            new moconv().docxToPrinter(Report.Data("report.docx"), "PDF", 0, 0, 1, out result, out message);
+            Assert.Equal(1, pages(Path.Combine(folder, "p2.pdf")));
+            new moconv().docxToDoc(docx, Path.Combine(folder, "r.doc"), out result, out message);
             Assert.Equal("1", result);
+            Assert.True(new FileInfo(Path.Combine(folder, "r.doc")).Length > 0);
+            string[] printed = Report.CompletedJobs();
+            new moconv().docxToPrinter(docx, "PDF", 2, 2, 1, out result, out message);
+            Assert.Equal("1", result);
+            Assert.Contains("page-ranges (rangeOfInteger) = 2-2", Report.NewJob(printed));
             new moconv().docxToPdf(Path.Combine(folder, "none.docx"), Path.Combine(folder, "n.pdf"), 0, 0, out result, out message);
             Assert.Equal("9", result);
+        }
+
+        [Fact]
+        public void Word_conversion_fails_on_a_row_it_cannot_read()
+        {
+            DataTable bare = new DataTable();
+            bare.Columns.Add("RESULT");
+            bare.Columns.Add("INPUT_FILENAME");
+            DataRow row = bare.Rows.Add("", Report.Data("report.docx"));
+
+            Assert.False(new eDcouConv().docxConverter(row));
+            Assert.Equal("9", row["RESULT"]);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -97,6 +98,30 @@ namespace CsvDocumenter.Tests
         {
             using (ZipArchive zip = ZipFile.OpenRead(package))
                 return zip.Entries.Select(e => e.FullName).Where(n => n.StartsWith(prefix)).ToArray();
+        }
+
+        /// <summary>The completed jobs of the CUPS queue PDF, e.g. "PDF-7".</summary>
+        public static string[] CompletedJobs()
+        {
+            return Output("lpstat", "-W completed -o PDF").Split('\n').Where(l => l.StartsWith("PDF-")).Select(l => l.Split(' ')[0]).ToArray();
+        }
+
+        /// <summary>Waits for the one job that completes after those given and returns its IPP attributes as ipptool shows them.</summary>
+        public static string NewJob(string[] before)
+        {
+            for (int wait = 0; wait < 30 && CompletedJobs().Length == before.Length; wait++)
+                System.Threading.Thread.Sleep(1000);
+            return Output("ipptool", "-tv ipp://localhost/jobs/" + CompletedJobs().Except(before).Single().Substring(4) + " get-job-attributes.test");
+        }
+
+        static string Output(string program, string arguments)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output;
+            }
         }
 
         /// <summary>The rows of the first sheet that are hidden.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -124,7 +123,7 @@ namespace CsvDocumenter.Tests
             Assert.Contains("Printing needs the Enterprise edition.", express);
             Assert.False(File.Exists(Path.Combine(dir, "out.pdf")));
 
-            string[] printed = CompletedJobs();
+            string[] printed = Report.CompletedJobs();
             string enterprise = Report.Run(dir, "Enterprise", "Error", "def.xml");
             Assert.Contains("Created the xls file: " + Path.Combine(dir, "out.xls"), enterprise);
             Assert.Contains("Created the pdf file: " + Path.Combine(dir, "out.pdf"), enterprise);
@@ -132,25 +131,7 @@ namespace CsvDocumenter.Tests
             Assert.True(new FileInfo(Path.Combine(dir, "out.xls")).Length > 0);
             Assert.Contains("Failed to create the XPS file.", enterprise);
             Assert.Contains("Printed to <copies:2>PDF.", enterprise);
-            for (int wait = 0; wait < 30 && CompletedJobs().Length == printed.Length; wait++)
-                System.Threading.Thread.Sleep(1000);
-            string job = CompletedJobs().Except(printed).Single();
-            Assert.Contains("copies (integer) = 2", Output("ipptool", "-tv ipp://localhost/jobs/" + job.Substring(4) + " get-job-attributes.test"));
-        }
-
-        static string[] CompletedJobs()
-        {
-            return Output("lpstat", "-W completed -o PDF").Split('\n').Where(l => l.StartsWith("PDF-")).Select(l => l.Split(' ')[0]).ToArray();
-        }
-
-        static string Output(string program, string arguments)
-        {
-            using (Process p = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return output;
-            }
+            Assert.Contains("copies (integer) = 2", Report.NewJob(printed));
         }
 
         [Fact]
