@@ -113,7 +113,8 @@ namespace AlmeTo{
 			// The int is stored in a string column as its decimal text, so 3 becomes "3".
 			dataSourceRow["OUTPUT_PDF_MS_STARTPAGE"] = outputPdfStartPage;
 			dataSourceRow["OUTPUT_PDF_MS_ENDPAGE"] = outputPdfEndPage;
-			dataSourceRow["OUTPUT_PDF_MS_SHEETS"] = outputPdfSheets;
+			// The sheet names are joined with "/", which no sheet name can hold.
+			dataSourceRow["OUTPUT_PDF_MS_SHEETS"] = outputPdfSheets == null ? null : string.Join("/", outputPdfSheets);
 			dataSourceRow["RESULT_OUTPUT_PDF_MS"] = "0";
 			dataSourceRow["RESULT_FILENAME_PDF_MS"] = outputPdfFilename;
 
@@ -167,7 +168,7 @@ namespace AlmeTo{
 			dataSourceRow["OUTPUT_XPS_MS_QUALITY"] = outputXpsQuality;
 			dataSourceRow["OUTPUT_XPS_MS_STARTPAGE"] = outputXpsStartPage;
 			dataSourceRow["OUTPUT_XPS_MS_ENDPAGE"] = outputXpsEndPage;
-			dataSourceRow["OUTPUT_XPS_MS_SHEETS"] = outputXpsSheets;
+			dataSourceRow["OUTPUT_XPS_MS_SHEETS"] = outputXpsSheets == null ? null : string.Join("/", outputXpsSheets);
 			dataSourceRow["RESULT_OUTPUT_XPS_MS"] = "0";
 			dataSourceRow["RESULT_FILENAME_XPS_MS"] = outputXpsFilename;
 
@@ -244,7 +245,7 @@ namespace AlmeTo{
 			dataSourceRow["OUTPUT_PRT_ENDPAGE"] = outputPrinterEndPage;
 			// Copies is stored as text in the same way as the page numbers.
 			dataSourceRow["OUTPUT_PRT_COPIES"] = outputPrinterCopies;
-			dataSourceRow["OUTPUT_PRT_SHEETS"] = outputPrinterSheets;
+			dataSourceRow["OUTPUT_PRT_SHEETS"] = outputPrinterSheets == null ? null : string.Join("/", outputPrinterSheets);
 			dataSourceRow["RESULT_OUTPUT_PRT"] = "0";
 			dataSourceRow["RESULT_FILENAME_PRT"] = "";
 			dataSourceRow["OUTPUT_PRT_PRINTERNAME"] = outputPrintername;
