@@ -43,18 +43,29 @@ namespace AlmeTo
                     string value = ds.Tables["eDocuConvSettings"].Rows[0]["ConvertXmlFolder"].ToString();
                     return value;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     // Any failure to read the settings (missing file, missing table, no rows or no
-                    // column) gives an empty prefix. Job files are then written under a bare
-                    // relative name, which resolves against the current working directory.
-                    return "";
+                    // column) stops the job, which the converter would not find elsewhere.
+                    throw new eDocuConvException(ex.Message);
                 }
             }
         }
 
         public eDocuConverter()
         { }
+
+        private static long lastIdTicks;
+
+        /// <summary>
+        /// A job ID from the local time, one tick later than the last one when the clock has not
+        /// moved on since, so that no two jobs share an ID or a job file.
+        /// </summary>
+        internal static string newId()
+        {
+            lastIdTicks = Math.Max(DateTime.Now.Ticks, lastIdTicks + 1);
+            return new DateTime(lastIdTicks).ToString("yyyyMMddHHmmssfffffff");
+        }
 
         /// <summary>
         /// Returns the installed printer names in the order the system lists them.
@@ -254,7 +265,7 @@ namespace AlmeTo
                 // The job ID is the local time in 21 digits: 4 for the year, 2 each for month,
                 // day, hour, minute and second, and 7 for fractions of a second. It is also the
                 // job file's base name, so the file sorts by creation time.
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -312,7 +323,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -326,7 +337,7 @@ namespace AlmeTo
                 // decimal text.
                 dr["OUTPUT_PDF_MS_STARTPAGE"] = outputPdfStartPage;
                 dr["OUTPUT_PDF_MS_ENDPAGE"] = outputPdfEndPage;
-                dr["OUTPUT_PDF_MS_SHEETS"] = outputPdfSheets;
+                dr["OUTPUT_PDF_MS_SHEETS"] = outputPdfSheets == null ? null : string.Join("/", outputPdfSheets);
                 dr["RESULT_OUTPUT_PDF_MS"] = "0";
                 dr["RESULT_FILENAME_PDF_MS"] = outputPdfFilename;
                 dr["OUTPUT_XPS_MS"] = "0";
@@ -371,7 +382,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -384,7 +395,7 @@ namespace AlmeTo
                 dr["OUTPUT_XPS_MS_QUALITY"] = outputXpsQuality;
                 dr["OUTPUT_XPS_MS_STARTPAGE"] = outputXpsStartPage;
                 dr["OUTPUT_XPS_MS_ENDPAGE"] = outputXpsEndPage;
-                dr["OUTPUT_XPS_MS_SHEETS"] = outputXpsSheets;
+                dr["OUTPUT_XPS_MS_SHEETS"] = outputXpsSheets == null ? null : string.Join("/", outputXpsSheets);
                 dr["RESULT_OUTPUT_XPS_MS"] = "0";
                 dr["RESULT_FILENAME_XPS_MS"] = outputXpsFilename;
                 dr["OUTPUT_PRT"] = "0";
@@ -429,7 +440,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -468,7 +479,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -479,7 +490,7 @@ namespace AlmeTo
                 dr["OUTPUT_PRT_STARTPAGE"] = outputPrinterStartPage;
                 dr["OUTPUT_PRT_ENDPAGE"] = outputPrinterEndPage;
                 dr["OUTPUT_PRT_COPIES"] = outputPrinterCopies;
-                dr["OUTPUT_PRT_SHEETS"] = outputPrinterSheets;
+                dr["OUTPUT_PRT_SHEETS"] = outputPrinterSheets == null ? null : string.Join("/", outputPrinterSheets);
                 dr["RESULT_OUTPUT_PRT"] = "0";
                 dr["RESULT_FILENAME_PRT"] = "";
                 dr["OUTPUT_PRT_PRINTERNAME"] = outputPrintername;
@@ -523,7 +534,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -536,7 +547,7 @@ namespace AlmeTo
                 dr["OUTPUT_XDW"] = "1";
                 dr["OUTPUT_XDW_STARTPAGE"] = outputXdwStartPage;
                 dr["OUTPUT_XDW_ENDPAGE"] = outputXdwEndPage;
-                dr["OUTPUT_XDW_SHEETS"] = outputXdwSheets;
+                dr["OUTPUT_XDW_SHEETS"] = outputXdwSheets == null ? null : string.Join("/", outputXdwSheets);
                 dr["RESULT_OUTPUT_XDW"] = "0";
                 dr["OUTPUT_PRT"] = "0";
 
@@ -670,7 +681,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -721,7 +732,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -766,7 +777,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -811,7 +822,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -850,7 +861,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -894,7 +905,7 @@ namespace AlmeTo
 
                 DataTable dt = createPrinterStatusDataTable();
 
-                string id = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+                string id = eDocuConverter.newId();
                 DataRow dr = dt.NewRow();
 
                 dr["ID"] = id;
@@ -906,7 +917,7 @@ namespace AlmeTo
                 dr["OUTPUT_XDW"] = "1";
                 dr["OUTPUT_XDW_STARTPAGE"] = outputXdwStartPage;
                 dr["OUTPUT_XDW_ENDPAGE"] = outputXdwEndPage;
-                dr["OUTPUT_XDW_SHEETS"] = outputXdwSheets;
+                dr["OUTPUT_XDW_SHEETS"] = outputXdwSheets == null ? null : string.Join("/", outputXdwSheets);
                 dr["RESULT_OUTPUT_XDW"] = "0";
                 dr["OUTPUT_PRT"] = "0";
 
