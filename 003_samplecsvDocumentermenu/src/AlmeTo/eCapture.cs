@@ -41,14 +41,15 @@ namespace AlmeTo
             //ss-ファイル解凍
             using (ZipFile zip = ZipFile.Read(fileName))
             {
-                while (true)
+                // A failure that lasts through ten tries is thrown.
+                for (int retry = 1; ; retry++)
                 {
                     try
                     {
                         zip.ExtractAll(developmentPath, true);
                         break;
                     }
-                    catch (Exception) { }
+                    catch (Exception) when (retry < 10) { }
                 }
             }
 
@@ -102,7 +103,7 @@ namespace AlmeTo
 
             //ss-シートの使用範囲
             string dimension = worksheet_ds.Tables["dimension"].Rows[0][0].ToString();
-            string startCell = dimension.Substring(0, dimension.IndexOf(':'));
+            string startCell = dimension.Split(':')[0];
             string endCell = dimension.Substring(dimension.IndexOf(':') + 1);
 
             string endColumn = "";
@@ -129,7 +130,7 @@ namespace AlmeTo
             DataRow dr = CellTable.NewRow();
             dr["Rows_Id"] = "1";
             string currentRow = "1";
-            for (int i = 0; i < worksheet_ds.Tables["c"].Rows.Count; i++)
+            for (int i = 0; worksheet_ds.Tables["c"] != null && i < worksheet_ds.Tables["c"].Rows.Count; i++)
             {
                 string rowAddress = worksheet_ds.Tables["c"].Rows[i]["r"].ToString();
                 string columnAddress = "";
@@ -169,10 +170,14 @@ namespace AlmeTo
         private void sharedStringsClear()
         {
             DataSet sharedStrings = new DataSet();
-            sharedStrings.ReadXml(developmentPath + @"\xl\sharedStrings.xml");
+            // A workbook without text has no sharedStrings part.
+            if (File.Exists(developmentPath + @"\xl\sharedStrings.xml"))
+            {
+                sharedStrings.ReadXml(developmentPath + @"\xl\sharedStrings.xml");
+            }
             // ReadXml makes si_Id only when some si has nested parts (runs, phonetic text); with
             // plain strings only, the index of the si row is its shared-string number.
-            if (!sharedStrings.Tables["si"].Columns.Contains("si_Id"))
+            if (sharedStrings.Tables["si"] != null && !sharedStrings.Tables["si"].Columns.Contains("si_Id"))
             {
                 sharedStrings.Tables["si"].Columns.Add("si_Id", typeof(int));
                 for (int j = 0; j < sharedStrings.Tables["si"].Rows.Count; j++)
@@ -189,7 +194,7 @@ namespace AlmeTo
                 for (int i = 0; i < worksheet_ds.Tables["c"].Rows.Count; i++)
                 {
                     bool k = true;
-                    if (worksheet_ds.Tables["c"].Rows[i]["t"].ToString() == "s")
+                    if (worksheet_ds.Tables["c"].Columns.Contains("t") && worksheet_ds.Tables["c"].Rows[i]["t"].ToString() == "s")
                     {
                         for (int j = 0; j < sharedStrings.Tables["si"].Rows.Count && k; j++)
                         {
@@ -718,7 +723,7 @@ namespace AlmeTo
             // given to readSheet, quoted or not: "'Sheet 1'!$B$2:$D$5" becomes "B2:D5". A
             // single-cell name has no colon and is rejected.
             string definedName_Text = "";
-            for(int i = 0;i < definedName_dt.Rows.Count;i++)
+            for(int i = 0;definedName_dt != null && i < definedName_dt.Rows.Count;i++)
             {
                 if (definedName_dt.Rows[i]["name"].ToString() == areaName)
                 {
