@@ -25,17 +25,18 @@ namespace CsvDocumenterInstallerClass
             string targetdir = Context.Parameters["dir"];
 
             // インストーラプログラムを実行開始する
-            Process proc = System.Diagnostics.Process.Start(
-                targetdir + "CsvDocumenterInstall.exe");
-            //プロセスが終了するまで待機する
-            proc.WaitForExit();
-            //プロセスの終了コードを調べる
-            if(proc.ExitCode == 0) {
-                ; //成功したときの処理
-            } else {
-                //インストールに失敗したら、例外を発生させてロールバック開始する
-                throw new InstallException(
-                    "インストール中にエラーが発生しました。0" + proc.ExitCode);
+            using (Process proc = System.Diagnostics.Process.Start(
+                targetdir + "CsvDocumenterInstall.exe")) {
+                //プロセスが終了するまで待機する
+                proc.WaitForExit();
+                //プロセスの終了コードを調べる
+                if(proc.ExitCode == 0) {
+                    ; //成功したときの処理
+                } else {
+                    //インストールに失敗したら、例外を発生させてロールバック開始する
+                    throw new InstallException(
+                        "インストール中にエラーが発生しました。0" + proc.ExitCode);
+                }
             }
         }
         public override void Uninstall(IDictionary savedState)

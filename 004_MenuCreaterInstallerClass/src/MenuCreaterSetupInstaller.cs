@@ -35,19 +35,21 @@ namespace MenuCreaterInstallerClass
             string inst_dir = Context.Parameters["dir"];
 
             //インストーラを実行する
-            Process p = System.Diagnostics.Process.Start(inst_dir + "MenuCreaterInstall.exe");
-            //インストーラの終了を待つ
-            p.WaitForExit();
-            //インストールが成功したか調べる
-            if (p.ExitCode == 0)
+            using (Process p = System.Diagnostics.Process.Start(inst_dir + "MenuCreaterInstall.exe"))
             {
-                //成功
-            }
-            else
-            {
-                // Throwing InstallException fails the install. The exit code follows a literal
-                // "0", so exit code 3 is shown as "03".
-                throw new InstallException("インストール中にエラーが発生しました。0" + p.ExitCode.ToString());
+                //インストーラの終了を待つ
+                p.WaitForExit();
+                //インストールが成功したか調べる
+                if (p.ExitCode == 0)
+                {
+                    //成功
+                }
+                else
+                {
+                    // Throwing InstallException fails the install. The exit code follows a literal
+                    // "0", so exit code 3 is shown as "03".
+                    throw new InstallException("インストール中にエラーが発生しました。0" + p.ExitCode.ToString());
+                }
             }
         }
 
