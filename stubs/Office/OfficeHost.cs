@@ -29,6 +29,7 @@ namespace Microsoft.Office.Interop
             try
             {
                 // A fresh profile per call, so that calls never share one.
+                // Mono splits the arguments as a shell does, so single quotes keep the JSON whole.
                 string target = pages == null ? format
                     : "'" + format + ":" + filter + ":{\"PageRange\":{\"type\":\"string\",\"value\":\"" + pages + "\"}}'";
                 Run("soffice", "--headless -env:UserInstallation=file://" + work + "/profile --convert-to " + target
