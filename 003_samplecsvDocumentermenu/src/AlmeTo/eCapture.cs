@@ -193,10 +193,10 @@ namespace AlmeTo
             {
                 for (int i = 0; i < worksheet_ds.Tables["c"].Rows.Count; i++)
                 {
-                    bool k = true;
+                    bool searching = true;
                     if (worksheet_ds.Tables["c"].Columns.Contains("t") && worksheet_ds.Tables["c"].Rows[i]["t"].ToString() == "s")
                     {
-                        for (int j = 0; j < sharedStrings.Tables["si"].Rows.Count && k; j++)
+                        for (int j = 0; j < sharedStrings.Tables["si"].Rows.Count && searching; j++)
                         {
                             if (worksheet_ds.Tables["c"].Rows[i]["v"].ToString() == sharedStrings.Tables["si"].Rows[j]["si_Id"].ToString())
                             {
@@ -206,7 +206,7 @@ namespace AlmeTo
                                 // "cd" give "abcd".
                                 if (sharedStrings.Tables["si"].Rows[j]["t"].ToString() == "")
                                 {
-                                    string hoge = "";
+                                    string text = "";
                                     for (int l = 0; l < sharedStrings.Tables["si"].ChildRelations.Count; l++)
                                     {
                                         for (int m = 0; m < sharedStrings.Tables["si"].ChildRelations[l].ChildTable.Rows.Count; m++)
@@ -216,12 +216,12 @@ namespace AlmeTo
                                                 //ｓｓ-tがあった際であっても、inlineStrのtやその他の可能性があるため、列名をきちんとチェックすること
                                                 if (sharedStrings.Tables["si"].ChildRelations[l].ChildTable.Columns.Contains("t"))
                                                 {
-                                                    hoge += sharedStrings.Tables["si"].ChildRelations[l].ChildTable.Rows[m]["t"].ToString();
+                                                    text += sharedStrings.Tables["si"].ChildRelations[l].ChildTable.Rows[m]["t"].ToString();
                                                 }
                                             }
                                         }
                                     }
-                                    worksheet_ds.Tables["c"].Rows[i]["v"] = hoge;
+                                    worksheet_ds.Tables["c"].Rows[i]["v"] = text;
                                 }
                                 else { 
                                     worksheet_ds.Tables["c"].Rows[i]["v"] = sharedStrings.Tables["si"].Rows[j]["t"].ToString();
@@ -240,7 +240,7 @@ namespace AlmeTo
                                 }
                                 catch (Exception) { }
                                 // Ends the search at the first matching si.
-                                k = false;
+                                searching = false;
                             }
                         }
                     }
@@ -310,7 +310,7 @@ namespace AlmeTo
                 {
                     // Rows_Id is compared as text, so "B03" does not find row 3; a row past the
                     // last filled row returns "".
-                    if (CellTable.Rows[i]["Rows_Id"].ToString() == (rowAddress).ToString())
+                    if (CellTable.Rows[i]["Rows_Id"].ToString() == rowAddress)
                     {
                         return CellTable.Rows[i][columnAddress].ToString();
                     }
@@ -324,13 +324,7 @@ namespace AlmeTo
         /// </summary>
         private string captureCell(string columnAddress, string rowAddress)
         {
-            string ColumnAddress;
-            string RowAddress;
-            ColumnAddress = columnAddress;
-            RowAddress = rowAddress;
-
-
-            if (alphabet2number(ColumnAddress) > CellTable.Columns.Count)
+            if (alphabet2number(columnAddress) > CellTable.Columns.Count)
             {   //返却情報としてブランクを返す。
                 return "";
             }
@@ -338,9 +332,9 @@ namespace AlmeTo
             {
                 for (int i = 0; i < CellTable.Rows.Count; i++)
                 {
-                    if (CellTable.Rows[i]["Rows_Id"].ToString() == (RowAddress).ToString())
+                    if (CellTable.Rows[i]["Rows_Id"].ToString() == rowAddress)
                     {
-                        return CellTable.Rows[i][ColumnAddress].ToString();
+                        return CellTable.Rows[i][columnAddress].ToString();
                     }
                 }
                 return "";
@@ -356,12 +350,7 @@ namespace AlmeTo
         /// <returns>セルの値</returns>
         private string captureCell(string columnAddress, int rowAddress)
         {
-            string ColumnAddress;
-            string RowAddress;
-            ColumnAddress = columnAddress;
-            RowAddress = rowAddress.ToString();
-
-            if (alphabet2number(ColumnAddress) > CellTable.Columns.Count)
+            if (alphabet2number(columnAddress) > CellTable.Columns.Count)
             {   //返却情報としてブランクを返す。
                 return "";
             }
@@ -369,9 +358,9 @@ namespace AlmeTo
             {
                 for (int i = 0; i < CellTable.Rows.Count; i++)
                 {
-                    if (CellTable.Rows[i]["Rows_Id"].ToString() == (RowAddress).ToString())
+                    if (CellTable.Rows[i]["Rows_Id"].ToString() == rowAddress.ToString())
                     {
-                        return CellTable.Rows[i][ColumnAddress].ToString();
+                        return CellTable.Rows[i][columnAddress].ToString();
                     }
                 }
                 return "";
@@ -385,13 +374,10 @@ namespace AlmeTo
         /// <returns>セルの値</returns>
         private string captureCell(int columnPositionNumber, int rowPositionNumber)
         {
-            string ColumnAddress;
-            string RowAddress;
             // Column number 1 maps to "A".
-            ColumnAddress = number2alphabet(columnPositionNumber);
-            RowAddress = rowPositionNumber.ToString();
+            string columnAddress = number2alphabet(columnPositionNumber);
 
-            if (alphabet2number(ColumnAddress) > CellTable.Columns.Count)
+            if (alphabet2number(columnAddress) > CellTable.Columns.Count)
             {   //返却情報としてブランクを返す。
                 return "";
             }
@@ -399,9 +385,9 @@ namespace AlmeTo
             {
                 for (int i = 0; i < CellTable.Rows.Count; i++)
                 {
-                    if (CellTable.Rows[i]["Rows_Id"].ToString() == (RowAddress).ToString())
+                    if (CellTable.Rows[i]["Rows_Id"].ToString() == rowPositionNumber.ToString())
                     {
-                        return CellTable.Rows[i][ColumnAddress].ToString();
+                        return CellTable.Rows[i][columnAddress].ToString();
                     }
                 }
                 return "";
@@ -452,7 +438,7 @@ namespace AlmeTo
             {
                 for (int i = 0; i < CellTable.Rows.Count; i++)
                 {
-                    if (CellTable.Rows[i]["Rows_Id"].ToString() == (rowAddress).ToString())
+                    if (CellTable.Rows[i]["Rows_Id"].ToString() == rowAddress)
                     {
                         return true;
                     }
@@ -492,7 +478,7 @@ namespace AlmeTo
             // an endRow past the last filled row throws. With columnNameFlag, startRow supplies
             // names and later rows the data: "B2","D5" gives names from B2:D2 and rows 3 to 5;
             // without it, columns are named B, C, D and rows 2 to 5 are returned.
-            DataTable strList = new DataTable();
+            DataTable table = new DataTable();
             //ヘルパと値を分ける
 
             if (columnNameFlag)
@@ -513,11 +499,11 @@ namespace AlmeTo
                                     // Adding a duplicate column name throws, reported as the
                                     // uniqueness error. Columns beyond the used range are named by
                                     // their letter.
-                                    strList.Columns.Add(CellTable.Rows[i][number2alphabet(alphabet2number(startColumn) + j)].ToString());
+                                    table.Columns.Add(CellTable.Rows[i][number2alphabet(alphabet2number(startColumn) + j)].ToString());
                                 }
                                 else
                                 {
-                                    strList.Columns.Add(number2alphabet(alphabet2number(startColumn) + j),typeof(String));
+                                    table.Columns.Add(number2alphabet(alphabet2number(startColumn) + j),typeof(String));
                                 }
                             }
                             catch (Exception)
@@ -528,8 +514,8 @@ namespace AlmeTo
                     }
                     else if (Convert.ToInt32(startRow) <= Convert.ToInt32(CellTable.Rows[i]["Rows_Id"]) && Convert.ToInt32(endRow) >= Convert.ToInt32(CellTable.Rows[i]["Rows_Id"]))
                     {
-                        DataRow dr = strList.NewRow();
-                        for (int j = 0; j < strList.Columns.Count; j++)
+                        DataRow dr = table.NewRow();
+                        for (int j = 0; j < table.Columns.Count; j++)
                         {
                             //ss-エクセル上の不正なデータが入っている場合はCHECK!
                             if (CellTable.Columns.Count > alphabet2number(startColumn) + j)
@@ -541,7 +527,7 @@ namespace AlmeTo
                             }
                             
                         }
-                        strList.Rows.Add(dr);
+                        table.Rows.Add(dr);
                     }
                 }
             }
@@ -550,15 +536,15 @@ namespace AlmeTo
                 //カラム名の作成
                 for (int i = 0; i < columnCount; i++)
                 {
-                    strList.Columns.Add(number2alphabet(alphabet2number(startColumn) + i), typeof(String));
+                    table.Columns.Add(number2alphabet(alphabet2number(startColumn) + i), typeof(String));
                 }
                 for (int i = Convert.ToInt32(startRow) - 1; i < Convert.ToInt32(endRow); i++)
                 {
                     //ヘルパの作成
                     if (Convert.ToInt32(startRow) <= Convert.ToInt32(CellTable.Rows[i]["Rows_Id"]) && Convert.ToInt32(endRow) >= Convert.ToInt32(CellTable.Rows[i]["Rows_Id"]))
                     {
-                        DataRow dr = strList.NewRow();
-                        for (int j = 0; j < strList.Columns.Count; j++)
+                        DataRow dr = table.NewRow();
+                        for (int j = 0; j < table.Columns.Count; j++)
                         {
                             //ss-エクセル上の不正なデータが入っている場合はCHECK!
                             if (CellTable.Columns.Count > alphabet2number(startColumn)  + j)
@@ -566,12 +552,12 @@ namespace AlmeTo
                                 dr[j] = CellTable.Rows[i][alphabet2number(startColumn) + j].ToString();
                             }
                         }
-                        strList.Rows.Add(dr);
+                        table.Rows.Add(dr);
                     }
                 }
             }
 
-            return strList;
+            return table;
         }
         /// <summary>
         /// キャプチャしたい領域を指定して取得
@@ -598,23 +584,23 @@ namespace AlmeTo
             // until the first row with every cell empty, which ends the scan. B:C with row 1
             // empty, row 2 "id","name", row 3 filled, row 4 empty and row 5 filled gives names id
             // and name and only row 3.
-            DataTable strList = new DataTable();
+            DataTable table = new DataTable();
 
             if (columnNameFlag)
             {   //１列目にカラム名を含む場合
                 //カラム名の作成
                 int i = 0;
                 bool loopf = true;
-                bool rowf = false;
+                bool headerRead = false;
                 while (loopf && i < CellTable.Rows.Count)
                 {
-                    if (rowf)
+                    if (headerRead)
                     {
-                        DataRow dr = strList.NewRow();
+                        DataRow dr = table.NewRow();
                         // loopf is set back only when some cell is filled, so an all-empty row is
                         // dropped and ends the loop.
                         loopf = false;
-                        for (int j = 0; j < strList.Columns.Count; j++)
+                        for (int j = 0; j < table.Columns.Count; j++)
                         {
                             dr[j] = CellTable.Rows[i][number2alphabet((j) + alphabet2number(startColumn))].ToString();
                             if (dr[j].ToString() != "")
@@ -624,26 +610,26 @@ namespace AlmeTo
                         }
                         if (loopf)
                         {
-                            strList.Rows.Add(dr);
+                            table.Rows.Add(dr);
                         }
                     }
                     else
                     {
-                        bool hogef = true;
+                        bool allFilled = true;
                         for (int j = 0; j < columnCount; j++)
                         {
                             if (CellTable.Rows[i][number2alphabet((j) + alphabet2number(startColumn))].ToString() == "")
                             {
-                                hogef = false;
+                                allFilled = false;
                             }
                         }
-                        if (hogef)
+                        if (allFilled)
                         {
                             for (int j = 0; j < columnCount; j++)
                             {
                                 try
                                 {
-                                    strList.Columns.Add(CellTable.Rows[i][number2alphabet(alphabet2number(startColumn) + j)].ToString(), typeof(String));
+                                    table.Columns.Add(CellTable.Rows[i][number2alphabet(alphabet2number(startColumn) + j)].ToString(), typeof(String));
                                 }
                                 catch (Exception)
                                 {
@@ -651,7 +637,7 @@ namespace AlmeTo
                                 }
 
                             }
-                            rowf = true;
+                            headerRead = true;
                         }
                     }
                     i++;
@@ -662,27 +648,27 @@ namespace AlmeTo
                 //カラム名の作成
                 for (int j = 0; j < columnCount; j++)
                 {
-                    strList.Columns.Add(number2alphabet(alphabet2number(startColumn) + j), typeof(String));
+                    table.Columns.Add(number2alphabet(alphabet2number(startColumn) + j), typeof(String));
                 }
                 // Without the flag, leading empty rows are skipped; once a filled row is seen
-                // hogef stays true, and the first all-empty row after it ends the scan.
+                // filledSeen stays true, and the first all-empty row after it ends the scan.
                 int i = 0;
                 bool loopf = true;
-                bool hogef = false;
+                bool filledSeen = false;
                 while (loopf && i < CellTable.Rows.Count)
                 {
                     for (int j = 0; j < columnCount; j++)
                     {
                         if (CellTable.Rows[i][number2alphabet((j) + alphabet2number(startColumn))].ToString() != "")
                         {
-                            hogef = true;
+                            filledSeen = true;
                         }
                     }
-                    if (hogef)
+                    if (filledSeen)
                     {
-                        DataRow dr = strList.NewRow();
+                        DataRow dr = table.NewRow();
                         loopf = false;
-                        for (int j = 0; j < strList.Columns.Count; j++)
+                        for (int j = 0; j < table.Columns.Count; j++)
                         {
                             dr[j] = CellTable.Rows[i][alphabet2number(startColumn) + j].ToString();
                             if (dr[j].ToString() != "")
@@ -692,14 +678,14 @@ namespace AlmeTo
                         }
                         if (loopf)
                         {
-                            strList.Rows.Add(dr);
+                            table.Rows.Add(dr);
                         }
                     }
                     i++;
                 }
             }
 
-            return strList;
+            return table;
         }
         /// <summary>
         /// キャプチャしたい領域を指定して取得
@@ -718,7 +704,6 @@ namespace AlmeTo
         /// <returns>値をキャプチャした表</returns>
         public DataTable captureArea(string areaName, bool columnNameFlag)
         {
-            DataTable dt = new DataTable();
             // The last defined name matching areaName wins. Its text must point into the sheet
             // given to readSheet, quoted or not: "'Sheet 1'!$B$2:$D$5" becomes "B2:D5". A
             // single-cell name has no colon and is rejected.
@@ -740,7 +725,7 @@ namespace AlmeTo
             }
 
             definedName_Text = definedName_Text.Replace("'" + sheet_Name + "'!", "");
-            definedName_Text = definedName_Text.Replace("" + sheet_Name + "!", "");
+            definedName_Text = definedName_Text.Replace(sheet_Name + "!", "");
             definedName_Text = definedName_Text.Replace("$","");
             string[] Cells = definedName_Text.Split(':');
             if(Cells.Length != 2)
@@ -773,8 +758,7 @@ namespace AlmeTo
             }
 
 
-            dt = captureArea(Cells[0], Cells[1], columnNameFlag);
-            return dt;
+            return captureArea(Cells[0], Cells[1], columnNameFlag);
         }
         /// <summary>
         /// キャプチャしたい領域を指定して取得
@@ -918,7 +902,6 @@ namespace AlmeTo
                 decimal num;
                 if (decimal.TryParse(str, out num))
                 {
-                    decimal num2 = Convert.ToDecimal(str);
                     return true;
                 }
                 else

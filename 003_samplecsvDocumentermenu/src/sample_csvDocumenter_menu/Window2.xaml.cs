@@ -19,12 +19,7 @@ namespace sample_csvDocumenter_menu
             textBox_condition.Focus();
         }
 
-        private string p;
-        public string valuestr
-        {
-            get { return p; }
-            set { p = value; }
-        }
+        public string valuestr { get; set; }
 
         /// <summary>
         /// valuestr is set only here, so it stays null when the dialog is closed any other way.
