@@ -134,22 +134,22 @@ namespace AlmeTo
 
             try
             {
-                DataSet dsll = new DataSet();
+                DataSet messages = new DataSet();
                 // The messages must be loaded before licensecheck, because every error text comes
                 // from errorStrRead. Any culture other than ja-JP gets the English table.
                 switch (FormatProviderStr)
                 {
                     case "ja-JP":
-                        dsll.ReadXml(Assembly.GetExecutingAssembly().GetManifestResourceStream("AlmeTo.ErrorMessage_ja_JP.xml"));
-                        error_str_dt = dsll.Tables["ErrorMsg"];
+                        messages.ReadXml(Assembly.GetExecutingAssembly().GetManifestResourceStream("AlmeTo.ErrorMessage_ja_JP.xml"));
+                        error_str_dt = messages.Tables["ErrorMsg"];
                         break;
                     case "en-US":
-                        dsll.ReadXml(Assembly.GetExecutingAssembly().GetManifestResourceStream("AlmeTo.ErrorMessage_en_US.xml"));
-                        error_str_dt = dsll.Tables["ErrorMsg"];
+                        messages.ReadXml(Assembly.GetExecutingAssembly().GetManifestResourceStream("AlmeTo.ErrorMessage_en_US.xml"));
+                        error_str_dt = messages.Tables["ErrorMsg"];
                         break;
                     default:
-                        dsll.ReadXml(Assembly.GetExecutingAssembly().GetManifestResourceStream("AlmeTo.ErrorMessage_en_US.xml"));
-                        error_str_dt = dsll.Tables["ErrorMsg"];
+                        messages.ReadXml(Assembly.GetExecutingAssembly().GetManifestResourceStream("AlmeTo.ErrorMessage_en_US.xml"));
+                        error_str_dt = messages.Tables["ErrorMsg"];
                         break;
                 }
 
@@ -263,15 +263,15 @@ namespace AlmeTo
                 //エラー処理
                 throw new Exception(errorStrRead("definitionFormError"));
             }
-            string modelexcelfilePath = "";
-            string modelwordfilePath = "";
+            string modelfilePath = "";
+            string modelSheetName = "";
             string outputFile = "";
             string inputcsvFile = "";
-            string outputpdfFile = "";
+            string output2003File = "";
             string outputPdfPath = "";
             string outputxpsFile = "";
             string outputprinterstr = "";
-            string outputfilePath = "";
+            string templateKind = "";
             int PageRowCount = 0;
             SpecialLineFeedCharacter = "";
             // Rows are handled in order. A later input row overwrites the data read by an
@@ -370,14 +370,14 @@ namespace AlmeTo
 
                     // Only the first template row is used, and it fixes whether this run
                     // writes Excel or Word.
-                    if (outputfilePath == "")
+                    if (templateKind == "")
                     {
-                        outputfilePath = "Excel";
-                        modelexcelfilePath = IOFiledt.Rows[i]["FileName"].ToString();
+                        templateKind = "Excel";
+                        modelfilePath = IOFiledt.Rows[i]["FileName"].ToString();
                         // For Excel, the SheetName column holds the template sheet name. It
                         // may contain "[n]" tags, which are filled from the first data row
                         // further down.
-                        modelwordfilePath = IOFiledt.Rows[i]["SheetName"].ToString();
+                        modelSheetName = IOFiledt.Rows[i]["SheetName"].ToString();
                         if (IOFiledt.Rows[i]["PageRowCount"].ToString() != "")
                         {
                             // A non-empty PageRowCount must be an integer, or Convert throws
@@ -392,10 +392,10 @@ namespace AlmeTo
                         if (args[3] != "")
                             IOFiledt.Rows[i]["FileName"] = args[3];
 
-                    if (outputfilePath == "")
+                    if (templateKind == "")
                     {
-                        outputfilePath = "Word";
-                        modelexcelfilePath = IOFiledt.Rows[i]["FileName"].ToString();
+                        templateKind = "Word";
+                        modelfilePath = IOFiledt.Rows[i]["FileName"].ToString();
                         if (IOFiledt.Rows[i]["PageRowCount"].ToString() != "")
                         {
                             PageRowCount = Convert.ToInt32(IOFiledt.Rows[i]["PageRowCount"]);
@@ -407,7 +407,7 @@ namespace AlmeTo
                     // An output row only applies when it matches the template kind. An
                     // OutputExcelFile row is skipped for a Word template, and if it comes
                     // before the template row it is skipped for both.
-                    if (outputfilePath == "Excel")
+                    if (templateKind == "Excel")
                     {
                         outputFile = IOFiledt.Rows[i]["FileName"].ToString();
                         // The supported tags are removed first, so that their angle brackets
@@ -434,7 +434,7 @@ namespace AlmeTo
                 }
                 else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputWordFile")
                 {
-                    if (outputfilePath == "Word")
+                    if (templateKind == "Word")
                     {
                         outputFile = IOFiledt.Rows[i]["FileName"].ToString();
                         string preOutput = outputFile.Replace("<date>", "").Replace("<time>", "");
@@ -455,15 +455,14 @@ namespace AlmeTo
                 }
                 else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputExcel2003File")
                 {
-                    if (outputfilePath == "Excel")
+                    if (templateKind == "Excel")
                     {
-                        // The legacy .xls target shares the outputpdfFile variable and sets
-                        // OutPDFflag. Every output except the main xlsx or docx goes through
-                        // the Enterprise-only conversion path.
-                        outputpdfFile = IOFiledt.Rows[i]["FileName"].ToString();
-                        if (outputpdfFile != "")
+                        // The legacy .xls target sets OutPDFflag. Every output except the main
+                        // xlsx or docx goes through the Enterprise-only conversion path.
+                        output2003File = IOFiledt.Rows[i]["FileName"].ToString();
+                        if (output2003File != "")
                             OutPDFflag = true;
-                        string preOutput = outputpdfFile.Replace("<date>", "").Replace("<time>", "");
+                        string preOutput = output2003File.Replace("<date>", "").Replace("<time>", "");
                         preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
                         preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
                         preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
@@ -479,12 +478,12 @@ namespace AlmeTo
                 }
                 else if (IOFiledt.Rows[i]["AssainPartToI/O"].ToString() == "OutputWord2003File")
                 {
-                    if (outputfilePath == "Word")
+                    if (templateKind == "Word")
                     {
-                        outputpdfFile = IOFiledt.Rows[i]["FileName"].ToString();
-                        if (outputpdfFile != "")
+                        output2003File = IOFiledt.Rows[i]["FileName"].ToString();
+                        if (output2003File != "")
                             OutPDFflag = true;
-                        string preOutput = outputpdfFile.Replace("<date>", "").Replace("<time>", "");
+                        string preOutput = output2003File.Replace("<date>", "").Replace("<time>", "");
                         preOutput = preOutput.Replace("<year>", "").Replace("<month>", "").Replace("<day>", "");
                         preOutput = preOutput.Replace("<hour>", "").Replace("<minute>", "");
                         preOutput = preOutput.Replace("<second>", "").Replace("<ms>", "");
@@ -590,24 +589,24 @@ namespace AlmeTo
             // keeps the fallback name.
             if (outputFile != "")
             {
-                if (outputfilePath == "Excel")
+                if (templateKind == "Excel")
                 {
                     LogSaveFilePath = outputFile.Replace(".xlsx", ".log");
                 }
-                else if (outputfilePath == "Word")
+                else if (templateKind == "Word")
                 {
                     LogSaveFilePath = outputFile.Replace(".docx", ".log");
                 }
             }
-            else if (outputpdfFile != "")
+            else if (output2003File != "")
             {
-                if (outputfilePath == "Excel")
+                if (templateKind == "Excel")
                 {
-                    LogSaveFilePath = outputpdfFile.Replace(".xls", ".log");
+                    LogSaveFilePath = output2003File.Replace(".xls", ".log");
                 }
                 else
                 {
-                    LogSaveFilePath = outputpdfFile.Replace(".doc", ".log");
+                    LogSaveFilePath = output2003File.Replace(".doc", ".log");
                 }
             }
             else if (outputPdfPath != "")
@@ -622,7 +621,7 @@ namespace AlmeTo
             // "[1]" is replaced by field 1 of the first data row, and so on. This needs at
             // least one row, which the checks above ensure.
             for (int i = 0; i < csvdata.Columns.Count; i++)
-                modelwordfilePath = modelwordfilePath.Replace("[" + (i + 1).ToString() + "]", csvdata.Rows[0][i].ToString());
+                modelSheetName = modelSheetName.Replace("[" + (i + 1).ToString() + "]", csvdata.Rows[0][i].ToString());
 
             Console.WriteLine(errorStrRead("ReadEnd").Replace("{0}", args[0]));
             outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("ReadEnd").Replace("{0}", args[0]) + "\r\n";
@@ -638,7 +637,7 @@ namespace AlmeTo
                 switch (CSVColumnNamedt.Rows[i]["ColumnType"].ToString().Split(',')[0])
                 {
                     case "decimal":
-                        if (outputfilePath == "Excel")
+                        if (templateKind == "Excel")
                         {
                             csvout.Columns.Add(CSVColumnNamedt.Rows[i]["OutputLabelName"].ToString(), typeof(decimal));
                         }
@@ -684,17 +683,17 @@ namespace AlmeTo
                             {
                                 if (CSVColumnNamedt.Rows[m]["OutputLabelName"].ToString() == csvout.Columns[k].ToString())
                                 {
-                                    decimal rstr = 0;
+                                    decimal dateNumber = 0;
                                     // For decimal columns, an empty field is stored as 0 so
                                     // that the typed column accepts it.
                                     if (csvout.Columns[k].DataType == typeof(decimal) && csvdata.Rows[i][j].ToString() == "")
                                     {
                                         row[k] = 0;
                                     }
-                                    else if (csvout.Columns[k].DataType == typeof(DateTime) && csvdata.Rows[i][j].ToString().Length == 8 && decimal.TryParse(csvdata.Rows[i][j].ToString(), out rstr))
+                                    else if (csvout.Columns[k].DataType == typeof(DateTime) && csvdata.Rows[i][j].ToString().Length == 8 && decimal.TryParse(csvdata.Rows[i][j].ToString(), out dateNumber))
                                     {
-                                        string DT = Convert.ToString(csvdata.Rows[i][j].ToString());
-                                        row[k] = Convert.ToDateTime(DT.Substring(0, 4) + "/" + DT.Substring(4, 2) + "/" + DT.Substring(6, 2));
+                                        string dateText = csvdata.Rows[i][j].ToString();
+                                        row[k] = Convert.ToDateTime(dateText.Substring(0, 4) + "/" + dateText.Substring(4, 2) + "/" + dateText.Substring(6, 2));
                                     }
                                     else if (csvout.Columns[k].DataType == typeof(DateTime) && (csvdata.Rows[i][j].ToString() == "" || csvdata.Rows[i][j].ToString() == "0"))
                                     {
@@ -770,7 +769,7 @@ namespace AlmeTo
                                     // "SUM(Cols3Cole)".
                                     if (CSVColumnNamedt.Rows[k]["ColumnExpression"].ToString() != "")
                                     {
-                                        string sumString2 = CSVColumnNamedt.Rows[k]["ColumnExpression"].ToString().Replace("[", "Cols").Replace("]", "Cole");
+                                        string aggregateExpression = CSVColumnNamedt.Rows[k]["ColumnExpression"].ToString().Replace("[", "Cols").Replace("]", "Cole");
                                         string filterString = "";
                                         string filterExp = CSVColumnNamedt.Rows[k]["ColumnFilter"].ToString().Replace("[", "Cols").Replace("]", "Cole");
                                         if (filterExp != "")
@@ -789,11 +788,11 @@ namespace AlmeTo
                                                 filterString += filterList[l] + "='" + csvdata.Rows[i][filterList[l]].ToString().Replace("'", "''") + "' ";
                                             }
                                             if (filterString != "")
-                                                csvout.Rows[i][j] = csvdata.Compute(sumString2, filterString);
+                                                csvout.Rows[i][j] = csvdata.Compute(aggregateExpression, filterString);
                                         }
                                         else
                                         {
-                                            csvout.Rows[i][j] = csvdata.Compute(sumString2, null);
+                                            csvout.Rows[i][j] = csvdata.Compute(aggregateExpression, null);
                                         }
                                     }
                                 }
@@ -805,7 +804,7 @@ namespace AlmeTo
 
             // The first row decides, for each column, whether FormatString applies. Later rows
             // are formatted only if that first conversion to decimal worked.
-            bool[] formatStringfFlag = new bool[csvout.Columns.Count];
+            bool[] formatStringFlag = new bool[csvout.Columns.Count];
             for (int i = 0; i < csvout.Rows.Count; i++)
             {
                 if (i == 0)
@@ -826,21 +825,21 @@ namespace AlmeTo
                                         try
                                         {
                                             csvout.Rows[i][j] = Convert.ToDecimal(csvout.Rows[i][j]).ToString(CSVColumnNamedt.Rows[k]["FormatString"].ToString());
-                                            formatStringfFlag[j] = true;
+                                            formatStringFlag[j] = true;
                                         }
                                         catch (Exception)
                                         {
-                                            formatStringfFlag[j] = false;
+                                            formatStringFlag[j] = false;
                                         }
                                     }
                                     else
                                     {
-                                        formatStringfFlag[j] = false;
+                                        formatStringFlag[j] = false;
                                     }
                                 }
                                 else
                                 {
-                                    formatStringfFlag[j] = false;
+                                    formatStringFlag[j] = false;
                                 }
                             }
                         }
@@ -850,7 +849,7 @@ namespace AlmeTo
                 {
                     for (int j = 0; j < csvout.Columns.Count; j++)
                     {
-                        if (formatStringfFlag[j])
+                        if (formatStringFlag[j])
                         {
                             for (int k = 0; k < CSVColumnNamedt.Rows.Count; k++)
                             {
@@ -929,7 +928,7 @@ namespace AlmeTo
             // folder, because the conversions read from a file.
             if (outputFile == "")
             {
-                if (outputfilePath == "Excel")
+                if (templateKind == "Excel")
                 {
                     outputFile = System.IO.Path.GetTempPath() + @"print<date><time>.xlsx";
                 }
@@ -956,22 +955,22 @@ namespace AlmeTo
             // definition file and the template.
             outputFile = outputFile.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
             outputFile = outputFile.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
-            outputFile = outputFile.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
+            outputFile = outputFile.Replace("<repformname>", new System.IO.FileInfo(modelfilePath).Name.Replace(new System.IO.FileInfo(modelfilePath).Extension, ""));
             // GetFullPath makes a relative name absolute against the current working
             // directory.
             outputFile = System.IO.Path.GetFullPath(outputFile);
 
-            if (outputpdfFile != "")
+            if (output2003File != "")
             {
-                outputpdfFile = outputpdfFile.Replace("<date>", dateString).Replace("<time>", timeString);
-                outputpdfFile = outputpdfFile.Replace("<year>", dateString.Substring(0, 4)).Replace("<month>", dateString.Substring(4, 2)).Replace("<day>", dateString.Substring(6, 2));
-                outputpdfFile = outputpdfFile.Replace("<hour>", timeString.Substring(0, 2)).Replace("<minute>", timeString.Substring(2, 2));
-                outputpdfFile = outputpdfFile.Replace("<second>", timeString.Substring(4, 2)).Replace("<ms>", timeString.Substring(6, 2));
-                outputpdfFile = outputpdfFile.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
-                outputpdfFile = outputpdfFile.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
-                outputpdfFile = outputpdfFile.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
-                outputpdfFile = outputpdfFile.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
-                outputpdfFile = System.IO.Path.GetFullPath(outputpdfFile);
+                output2003File = output2003File.Replace("<date>", dateString).Replace("<time>", timeString);
+                output2003File = output2003File.Replace("<year>", dateString.Substring(0, 4)).Replace("<month>", dateString.Substring(4, 2)).Replace("<day>", dateString.Substring(6, 2));
+                output2003File = output2003File.Replace("<hour>", timeString.Substring(0, 2)).Replace("<minute>", timeString.Substring(2, 2));
+                output2003File = output2003File.Replace("<second>", timeString.Substring(4, 2)).Replace("<ms>", timeString.Substring(6, 2));
+                output2003File = output2003File.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
+                output2003File = output2003File.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
+                output2003File = output2003File.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
+                output2003File = output2003File.Replace("<repformname>", new System.IO.FileInfo(modelfilePath).Name.Replace(new System.IO.FileInfo(modelfilePath).Extension, ""));
+                output2003File = System.IO.Path.GetFullPath(output2003File);
             }
 
             if (outputPdfPath != "")
@@ -983,7 +982,7 @@ namespace AlmeTo
                 outputPdfPath = outputPdfPath.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
                 outputPdfPath = outputPdfPath.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
                 outputPdfPath = outputPdfPath.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
-                outputPdfPath = outputPdfPath.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
+                outputPdfPath = outputPdfPath.Replace("<repformname>", new System.IO.FileInfo(modelfilePath).Name.Replace(new System.IO.FileInfo(modelfilePath).Extension, ""));
                 outputPdfPath = System.IO.Path.GetFullPath(outputPdfPath);
             }
 
@@ -996,11 +995,11 @@ namespace AlmeTo
                 outputxpsFile = outputxpsFile.Replace("<random>", System.IO.Path.GetRandomFileName().Replace(".", ""));
                 outputxpsFile = outputxpsFile.Replace("<dsname>", new System.IO.FileInfo(inputcsvFile).Name.Replace(new System.IO.FileInfo(inputcsvFile).Extension, ""));
                 outputxpsFile = outputxpsFile.Replace("<defname>", new System.IO.FileInfo(args[0]).Name.Replace(new System.IO.FileInfo(args[0]).Extension, ""));
-                outputxpsFile = outputxpsFile.Replace("<repformname>", new System.IO.FileInfo(modelexcelfilePath).Name.Replace(new System.IO.FileInfo(modelexcelfilePath).Extension, ""));
+                outputxpsFile = outputxpsFile.Replace("<repformname>", new System.IO.FileInfo(modelfilePath).Name.Replace(new System.IO.FileInfo(modelfilePath).Extension, ""));
                 outputxpsFile = System.IO.Path.GetFullPath(outputxpsFile);
             }
 
-            if (outputfilePath == "Excel")
+            if (templateKind == "Excel")
             {
                 //テンプレートシートにCSVの内容をバインド//
                 directoryCreate(outputFile);
@@ -1013,8 +1012,8 @@ namespace AlmeTo
                 {
                     pc.ChangingPageRowCount = PageRowCount;
                 }
-                pc.sourceXlsxFileName = modelexcelfilePath;
-                pc.sourceXlsxSheetName = modelwordfilePath;
+                pc.sourceXlsxFileName = modelfilePath;
+                pc.sourceXlsxSheetName = modelSheetName;
                 pc.outputXlsxFileName = outputFile;
                 pc.SortConditionString = sortStr;
                 pc.RowHiddenString = HiddenString;
@@ -1051,8 +1050,7 @@ namespace AlmeTo
                     // Other editions only log that each requested output was skipped.
                     if (editionstr == "Enterprise")
                     {
-                        string outptmpfile;
-                        outptmpfile = outputFile;
+                        string outptmpfile = outputFile;
                         string excelRet = "";
                         string excelMsg = "";
                         string excelxlsRet = "";
@@ -1074,19 +1072,19 @@ namespace AlmeTo
                             System.IO.File.WriteAllBytes(outptmpfile, copydata);
                         }
 
-                        if (outputpdfFile != "")
+                        if (output2003File != "")
                         {
                             try
                             {
-                                directoryCreate(outputpdfFile);
-                                moco.xlsxToXls(outptmpfile, outputpdfFile, out excelxlsRet, out excelxlsMsg);
+                                directoryCreate(output2003File);
+                                moco.xlsxToXls(outptmpfile, output2003File, out excelxlsRet, out excelxlsMsg);
                                 // The converter signals success with the return code "1". Any
                                 // other code, or an exception, is logged as a failure and does
                                 // not stop the other outputs.
                                 if (excelxlsRet == "1")
                                 {
-                                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "xls").Replace("{1}", outputpdfFile));
-                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "xls").Replace("{1}", outputpdfFile) + "\r\n";
+                                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "xls").Replace("{1}", output2003File));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "xls").Replace("{1}", output2003File) + "\r\n";
                                 }
                                 else
                                 {
@@ -1154,7 +1152,7 @@ namespace AlmeTo
 
                                 Int32 xlscopies = 1;
                                 string xlscopiestr = "";
-                                string xlscopieshke = "";
+                                string xlscopiesdigits = "";
                                 string xlsprinterstr = "";
                                 // This looks for a "<copies:n>" tag in any case and collects
                                 // the digits up to ">". Example: "Printer A<copies:3>" gives 3
@@ -1173,7 +1171,7 @@ namespace AlmeTo
                                             {
                                                 if (isNum(outputprinterstr.Substring(j, 1)))
                                                 {
-                                                    xlscopieshke = xlscopieshke + outputprinterstr.Substring(j, 1);
+                                                    xlscopiesdigits = xlscopiesdigits + outputprinterstr.Substring(j, 1);
                                                 }
                                                 else
                                                 {
@@ -1181,14 +1179,14 @@ namespace AlmeTo
                                                     {
                                                         i = j;
                                                         xlscopiestr = "";
-                                                        xlscopieshke = "";
+                                                        xlscopiesdigits = "";
                                                         break;
                                                     }
                                                     else
                                                     {
-                                                        if (isNum(xlscopieshke))
+                                                        if (isNum(xlscopiesdigits))
                                                         {
-                                                            xlscopiestr = xlscopiestr + xlscopieshke + ">";
+                                                            xlscopiestr = xlscopiestr + xlscopiesdigits + ">";
                                                             // The tag is complete, so nothing after it is read.
                                                             i = outputprinterstr.Length;
                                                             break;
@@ -1208,9 +1206,9 @@ namespace AlmeTo
                                     xlsprinterstr = outputprinterstr;
                                 }
 
-                                if (xlscopieshke != "")
+                                if (xlscopiesdigits != "")
                                 {
-                                    xlscopies = Convert.ToInt32(xlscopieshke);
+                                    xlscopies = Convert.ToInt32(xlscopiesdigits);
                                 }
 
                                 // The exact entry "<DefaultPrinter>" is replaced by the system
@@ -1293,7 +1291,7 @@ namespace AlmeTo
                     }
                     else
                     {
-                        if (outputpdfFile != "")
+                        if (output2003File != "")
                         {
                             Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xls"));
                             outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "xls") + "\r\n";
@@ -1317,7 +1315,7 @@ namespace AlmeTo
                     }
                 }
             }
-            else if (outputfilePath == "Word")
+            else if (templateKind == "Word")
             {
                 //テンプレートシートにCSVの内容をバインド//
                 directoryCreate(outputFile);
@@ -1328,7 +1326,7 @@ namespace AlmeTo
                 {
                     pc.ChangingPageRowCount = PageRowCount;
                 }
-                pc.sourceDocxFileName = modelexcelfilePath;
+                pc.sourceDocxFileName = modelfilePath;
                 pc.outputDocxFileName = outputFile;
                 pc.ImageDataBinding = true;
                 pc.ShapeTextDataBinding = true;
@@ -1347,8 +1345,7 @@ namespace AlmeTo
                 {
                     if (editionstr == "Enterprise")
                     {
-                        string outptmpfile;
-                        outptmpfile = outputFile;
+                        string outptmpfile = outputFile;
                         string wordRet = "";
                         string wordMsg = "";
                         string wordpdfRet = "";
@@ -1368,16 +1365,16 @@ namespace AlmeTo
                             System.IO.File.WriteAllBytes(outptmpfile, copydata);
                         }
 
-                        if (outputpdfFile != "")
+                        if (output2003File != "")
                         {
                             try
                             {
-                                directoryCreate(outputpdfFile);
-                                moco.docxToDoc(outptmpfile, outputpdfFile, out wordRet, out wordMsg);
+                                directoryCreate(output2003File);
+                                moco.docxToDoc(outptmpfile, output2003File, out wordRet, out wordMsg);
                                 if (wordRet == "1")
                                 {
-                                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "doc").Replace("{1}", outputpdfFile));
-                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "doc").Replace("{1}", outputpdfFile) + "\r\n";
+                                    Console.WriteLine(errorStrRead("fileCreate").Replace("{0}", "doc").Replace("{1}", output2003File));
+                                    outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("fileCreate").Replace("{0}", "doc").Replace("{1}", output2003File) + "\r\n";
                                 }
                                 else
                                 {
@@ -1445,7 +1442,7 @@ namespace AlmeTo
 
                                 Int32 wordcopies = 1;
                                 string wordcopiestr = "";
-                                string wordcopieshke = "";
+                                string wordcopiesdigits = "";
                                 string wordprinterstr = "";
                                 // This is the same copies and printer-name parsing as on the
                                 // Excel side.
@@ -1460,7 +1457,7 @@ namespace AlmeTo
                                             {
                                                 if (isNum(outputprinterstr.Substring(j, 1)))
                                                 {
-                                                    wordcopieshke = wordcopieshke + outputprinterstr.Substring(j, 1);
+                                                    wordcopiesdigits = wordcopiesdigits + outputprinterstr.Substring(j, 1);
                                                 }
                                                 else
                                                 {
@@ -1468,14 +1465,14 @@ namespace AlmeTo
                                                     {
                                                         i = j;
                                                         wordcopiestr = "";
-                                                        wordcopieshke = "";
+                                                        wordcopiesdigits = "";
                                                         break;
                                                     }
                                                     else
                                                     {
-                                                        if (isNum(wordcopieshke))
+                                                        if (isNum(wordcopiesdigits))
                                                         {
-                                                            wordcopiestr = wordcopiestr + wordcopieshke + ">";
+                                                            wordcopiestr = wordcopiestr + wordcopiesdigits + ">";
                                                             // The tag is complete, so nothing after it is read.
                                                             i = outputprinterstr.Length;
                                                             break;
@@ -1495,9 +1492,9 @@ namespace AlmeTo
                                     wordprinterstr = outputprinterstr;
                                 }
 
-                                if (wordcopieshke != "")
+                                if (wordcopiesdigits != "")
                                 {
-                                    wordcopies = Convert.ToInt32(wordcopieshke);
+                                    wordcopies = Convert.ToInt32(wordcopiesdigits);
                                 }
 
                                 if (wordprinterstr == "<DefaultPrinter>")
@@ -1574,7 +1571,7 @@ namespace AlmeTo
                     }
                     else
                     {
-                        if (outputpdfFile != "")
+                        if (output2003File != "")
                         {
                             Console.WriteLine(errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "doc"));
                             outstring = outstring + System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " : " + errorStrRead("EnterpriseNoInstallErrorFile").Replace("{0}", "doc") + "\r\n";
@@ -1812,7 +1809,6 @@ namespace AlmeTo
             decimal value;
             if (decimal.TryParse(str, out value))
             {
-                Convert.ToDecimal(str);
                 return true;
             }
             else
@@ -2025,11 +2021,10 @@ namespace AlmeTo
 
             int posCR;
 
-            if (csvHeadRowCount.ToString() != "0")
+            if (csvHeadRowCount != 0)
             {
                 for (int i = 0; i < csvHeadRowCount; i++)
                 {
-                    posCR = 0;
                     posCR = Data.IndexOf("\n");
                     // Each skip cuts after the next "\n", so LF and CRLF line ends both work.
                     Data = Data.Substring(posCR + 1);
@@ -2044,9 +2039,8 @@ namespace AlmeTo
 
 
 
-            System.Collections.ArrayList csvarr1;
-            System.Collections.ArrayList csvarr2 = new System.Collections.ArrayList();
-            System.Collections.ArrayList csvarr3 = new System.Collections.ArrayList();
+            System.Collections.ArrayList rows = new System.Collections.ArrayList();
+            System.Collections.ArrayList fields = new System.Collections.ArrayList();
 
             int len = Data.Length;
             int p = 0;
@@ -2098,12 +2092,12 @@ namespace AlmeTo
                     // on "\n".
                     f = f.TrimEnd(null);
                 }
-                csvarr3.Add(f);
+                fields.Add(f);
                 if (s >= len || Data[s] == '\n')
                 {
-                    csvarr3.TrimToSize();
-                    csvarr2.Add(csvarr3);
-                    csvarr3 = new System.Collections.ArrayList(csvarr3.Count);
+                    fields.TrimToSize();
+                    rows.Add(fields);
+                    fields = new System.Collections.ArrayList(fields.Count);
                     if (s >= len)
                     {
                         break;
@@ -2111,15 +2105,14 @@ namespace AlmeTo
                 }
                 p = s + 1;
             }
-            csvarr2.TrimToSize();
+            rows.TrimToSize();
 
-            csvarr1 = csvarr2;
 
-            for (int i = 0; i < csvarr1.Count; i++)
+            for (int i = 0; i < rows.Count; i++)
             {
                 // A row with a different number of fields from the first row stops the run with a
                 // column count error.
-                if (((System.Collections.ArrayList)(csvarr1[0])).Count != ((System.Collections.ArrayList)(csvarr1[i])).Count)
+                if (((System.Collections.ArrayList)(rows[0])).Count != ((System.Collections.ArrayList)(rows[i])).Count)
                 {
                     //エラー処理
                     throw new Exception(errorStrRead("columnCountError"));
@@ -2127,7 +2120,7 @@ namespace AlmeTo
             }
             System.Data.DataTable csvread = new System.Data.DataTable();
 
-            for (int i = 0; i < ((System.Collections.ArrayList)(csvarr1[0])).Count; i++)
+            for (int i = 0; i < ((System.Collections.ArrayList)(rows[0])).Count; i++)
             {
                 bool colFlag = false;
 
@@ -2164,7 +2157,7 @@ namespace AlmeTo
             }
 
 
-            for (int i = 0; i < csvarr1.Count; i++)
+            for (int i = 0; i < rows.Count; i++)
             {
                 // The first line is skipped as a header only when no head row count was given.
                 if (i == 0 && columnNameFlg)
@@ -2172,12 +2165,12 @@ namespace AlmeTo
                     continue;
                 }
                 System.Data.DataRow row = csvread.NewRow();
-                for (int j = 0; j < ((System.Collections.ArrayList)(csvarr1[i])).Count; j++)
+                for (int j = 0; j < ((System.Collections.ArrayList)(rows[i])).Count; j++)
                 {
                     if (SpecialLineFeedCharacter != "")
-                        row[j] = ((System.Collections.ArrayList)(csvarr1[i]))[j].ToString().Replace(SpecialLineFeedCharacter, "\r\n");
+                        row[j] = ((System.Collections.ArrayList)(rows[i]))[j].ToString().Replace(SpecialLineFeedCharacter, "\r\n");
                     else
-                        row[j] = ((System.Collections.ArrayList)(csvarr1[i]))[j];
+                        row[j] = ((System.Collections.ArrayList)(rows[i]))[j];
                 }
                 csvread.Rows.Add(row);
             }
@@ -2211,11 +2204,10 @@ namespace AlmeTo
 
             int posCR;
 
-            if (csvHeadRowCount.ToString() != "0")
+            if (csvHeadRowCount != 0)
             {
                 for (int i = 0; i < csvHeadRowCount; i++)
                 {
-                    posCR = 0;
                     posCR = Data.IndexOf("\n");
                     Data = Data.Substring(posCR + 1);
                 }
@@ -2227,9 +2219,8 @@ namespace AlmeTo
 
 
 
-            System.Collections.ArrayList csvarr1;
-            System.Collections.ArrayList csvarr2 = new System.Collections.ArrayList();
-            System.Collections.ArrayList csvarr3 = new System.Collections.ArrayList();
+            System.Collections.ArrayList rows = new System.Collections.ArrayList();
+            System.Collections.ArrayList fields = new System.Collections.ArrayList();
 
             int len = Data.Length;
             int p = 0;
@@ -2275,12 +2266,12 @@ namespace AlmeTo
                     f = Data.Substring(p, s - p);
                     f = f.TrimEnd(null);
                 }
-                csvarr3.Add(f);
+                fields.Add(f);
                 if (s >= len || Data[s] == '\n')
                 {
-                    csvarr3.TrimToSize();
-                    csvarr2.Add(csvarr3);
-                    csvarr3 = new System.Collections.ArrayList(csvarr3.Count);
+                    fields.TrimToSize();
+                    rows.Add(fields);
+                    fields = new System.Collections.ArrayList(fields.Count);
                     if (s >= len)
                     {
                         break;
@@ -2288,13 +2279,12 @@ namespace AlmeTo
                 }
                 p = s + 1;
             }
-            csvarr2.TrimToSize();
+            rows.TrimToSize();
 
-            csvarr1 = csvarr2;
 
-            for (int i = 0; i < csvarr1.Count; i++)
+            for (int i = 0; i < rows.Count; i++)
             {
-                if (((System.Collections.ArrayList)(csvarr1[0])).Count != ((System.Collections.ArrayList)(csvarr1[i])).Count)
+                if (((System.Collections.ArrayList)(rows[0])).Count != ((System.Collections.ArrayList)(rows[i])).Count)
                 {
                     //エラー処理
                     throw new Exception(errorStrRead("columnCountError"));
@@ -2302,7 +2292,7 @@ namespace AlmeTo
             }
             System.Data.DataTable csvread = new System.Data.DataTable();
 
-            for (int i = 0; i < ((System.Collections.ArrayList)(csvarr1[0])).Count; i++)
+            for (int i = 0; i < ((System.Collections.ArrayList)(rows[0])).Count; i++)
             {
                 bool colFlag = false;
                 for (int j = 0; j < CSVColumnNamedt.Rows.Count && !colFlag; j++)
@@ -2335,19 +2325,19 @@ namespace AlmeTo
             }
 
 
-            for (int i = 0; i < csvarr1.Count; i++)
+            for (int i = 0; i < rows.Count; i++)
             {
                 if (i == 0 && columnNameFlg)
                 {
                     continue;
                 }
                 System.Data.DataRow row = csvread.NewRow();
-                for (int j = 0; j < ((System.Collections.ArrayList)(csvarr1[i])).Count; j++)
+                for (int j = 0; j < ((System.Collections.ArrayList)(rows[i])).Count; j++)
                 {
                     if (SpecialLineFeedCharacter != "")
-                        row[j] = ((System.Collections.ArrayList)(csvarr1[i]))[j].ToString().Replace(SpecialLineFeedCharacter, "\r\n");
+                        row[j] = ((System.Collections.ArrayList)(rows[i]))[j].ToString().Replace(SpecialLineFeedCharacter, "\r\n");
                     else
-                        row[j] = ((System.Collections.ArrayList)(csvarr1[i]))[j];
+                        row[j] = ((System.Collections.ArrayList)(rows[i]))[j];
                 }
                 csvread.Rows.Add(row);
             }
