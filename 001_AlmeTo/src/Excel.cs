@@ -263,12 +263,12 @@ namespace AlmeTo
                 /// <summary>
                 /// バインド成功したデータソースの列を記録しておく(改ページ後にクリアされる)
                 /// </summary>
-                private System.Collections.ArrayList SuccessBindingColumns2 = new System.Collections.ArrayList();
+                private System.Collections.ArrayList PageSuccessBindingColumns = new System.Collections.ArrayList();
 
                 /// <summary>
                 /// バインド失敗したデータソースの列を記録しておく(改ページ後にクリアされる)
                 /// </summary>
-                private System.Collections.ArrayList FailureBindingColumns2 = new System.Collections.ArrayList();
+                private System.Collections.ArrayList PageFailureBindingColumns = new System.Collections.ArrayList();
 
                 private int counterOfPages = 0;//改ページ後のカウンタ
 
@@ -411,8 +411,8 @@ namespace AlmeTo
                                 edoc.setAddPage();
                                 PageCount++;
                                 counterOfPages = 0;
-                                SuccessBindingColumns2.Clear();//バインド情報をクリア
-                                FailureBindingColumns2.Clear();//バインド情報をクリア
+                                PageSuccessBindingColumns.Clear();//バインド情報をクリア
+                                PageFailureBindingColumns.Clear();//バインド情報をクリア
                             }
                             else
                             {
@@ -429,7 +429,7 @@ namespace AlmeTo
                                         // Set when a key change has already opened a page for this
                                         // row, so the row-count test below does not open a second
                                         // page for the same row.
-                                        bool AddPageFlag2 = false;//ForEachBreak orAnd
+                                        bool KeyAddPageFlag = false;//ForEachBreak orAnd
                                         #region どちらも設定されている場合
                                         for (int col = 0; col < sourceDataTable.Columns.Count; col++)
                                         {
@@ -449,13 +449,13 @@ namespace AlmeTo
                                         }
                                         if (AddPageFlag == false)
                                         {
-                                            for (int s1 = 0; s1 < sP.Length; s1++)
+                                            for (int keyIndex = 0; keyIndex < sP.Length; keyIndex++)
                                             {
                                                 // Any single key column that differs from the
                                                 // previous value is enough to break the page. Only
                                                 // the first differing column matters, because the
                                                 // loop stops after opening the page.
-                                                if (sP[s1] != sB[s1])
+                                                if (sP[keyIndex] != sB[keyIndex])
                                                 {
                                                     // The fields on the current page are cleared, or
                                                     // their rows hidden, before the new page is added,
@@ -467,10 +467,10 @@ namespace AlmeTo
                                                         // RowHiddenString names the columns whose rows are
                                                         // hidden instead of cleared, and only when
                                                         // ClearRowHidden is also set.
-                                                        string[] s3 = RowHiddenString.Split(new char[] { ',' });//行表示列
-                                                        for (int sIndex = 0; sIndex < s3.Length; sIndex++)
+                                                        string[] hiddenColumns = RowHiddenString.Split(new char[] { ',' });//行表示列
+                                                        for (int sIndex = 0; sIndex < hiddenColumns.Length; sIndex++)
                                                         {
-                                                            if (s3[sIndex] == sourceDataTable.Columns[col].ColumnName)
+                                                            if (hiddenColumns[sIndex] == sourceDataTable.Columns[col].ColumnName)
                                                             {
                                                                 IsRowHideFlag = true;
                                                                 break;
@@ -488,13 +488,13 @@ namespace AlmeTo
                                                     edoc.setAddPage();
                                                     PageCount++;
                                                     counterOfPages = 0;
-                                                    SuccessBindingColumns2.Clear();//バインド情報をクリア
-                                                    FailureBindingColumns2.Clear();//バインド情報をクリア
+                                                    PageSuccessBindingColumns.Clear();//バインド情報をクリア
+                                                    PageFailureBindingColumns.Clear();//バインド情報をクリア
                                                     // The baseline is moved to the current keys here,
                                                     // before the break, so the next row compares against
                                                     // this row's values.
                                                     sP.CopyTo(sB, 0);
-                                                    AddPageFlag2 = true;
+                                                    KeyAddPageFlag = true;
                                                     break;
                                                 }
                                             }
@@ -503,7 +503,7 @@ namespace AlmeTo
                                             // baseline always tracks the latest non-empty keys.
                                             sP.CopyTo(sB, 0);
                                         }
-                                        if (AddPageFlag2 == false)
+                                        if (KeyAddPageFlag == false)
                                         {
                                             // Only checked when no key change has opened a page on
                                             // this row. The counter was not reset, so a key break
@@ -515,10 +515,10 @@ namespace AlmeTo
                                                 for (int col = 0; col < sourceDataTable.Columns.Count; col++)
                                                 {
                                                     bool IsRowHideFlag = false;
-                                                    string[] s3 = RowHiddenString.Split(new char[] { ',' });//行表示列
-                                                    for (int sIndex = 0; sIndex < s3.Length; sIndex++)
+                                                    string[] hiddenColumns = RowHiddenString.Split(new char[] { ',' });//行表示列
+                                                    for (int sIndex = 0; sIndex < hiddenColumns.Length; sIndex++)
                                                     {
-                                                        if (s3[sIndex] == sourceDataTable.Columns[col].ColumnName)
+                                                        if (hiddenColumns[sIndex] == sourceDataTable.Columns[col].ColumnName)
                                                         {
                                                             IsRowHideFlag = true;
                                                             break;
@@ -537,8 +537,8 @@ namespace AlmeTo
                                                 AddPageFlag = true;
                                                 PageCount++;
                                                 counterOfPages = 0;
-                                                SuccessBindingColumns2.Clear();//バインド情報をクリア
-                                                FailureBindingColumns2.Clear();//バインド情報をクリア
+                                                PageSuccessBindingColumns.Clear();//バインド情報をクリア
+                                                PageFailureBindingColumns.Clear();//バインド情報をクリア
                                             }
                                         }
                                         #endregion
@@ -553,10 +553,10 @@ namespace AlmeTo
                                             for (int col = 0; col < sourceDataTable.Columns.Count; col++)
                                             {
                                                 bool IsRowHideFlag = false;
-                                                string[] s3 = RowHiddenString.Split(new char[] { ',' });//行表示列
-                                                for (int sIndex = 0; sIndex < s3.Length; sIndex++)
+                                                string[] hiddenColumns = RowHiddenString.Split(new char[] { ',' });//行表示列
+                                                for (int sIndex = 0; sIndex < hiddenColumns.Length; sIndex++)
                                                 {
-                                                    if (s3[sIndex] == sourceDataTable.Columns[col].ColumnName)
+                                                    if (hiddenColumns[sIndex] == sourceDataTable.Columns[col].ColumnName)
                                                     {
                                                         IsRowHideFlag = true;
                                                         break;
@@ -575,8 +575,8 @@ namespace AlmeTo
                                             AddPageFlag = true;
                                             PageCount++;
                                             counterOfPages = 0;
-                                            SuccessBindingColumns2.Clear();//バインド情報をクリア
-                                            FailureBindingColumns2.Clear();//バインド情報をクリア
+                                            PageSuccessBindingColumns.Clear();//バインド情報をクリア
+                                            PageFailureBindingColumns.Clear();//バインド情報をクリア
                                         }
                                     }
                                 }
@@ -599,17 +599,17 @@ namespace AlmeTo
                                     // the key comparison always runs.
                                     if (AddPageFlag == false)
                                     {
-                                        for (int s1 = 0; s1 < sP.Length; s1++)
+                                        for (int keyIndex = 0; keyIndex < sP.Length; keyIndex++)
                                         {
-                                            if (sP[s1] != sB[s1])
+                                            if (sP[keyIndex] != sB[keyIndex])
                                             {
                                                 for (int col = 0; col < sourceDataTable.Columns.Count; col++)
                                                 {
                                                     bool IsRowHideFlag = false;
-                                                    string[] s3 = RowHiddenString.Split(new char[] { ',' });//行表示列
-                                                    for (int sIndex = 0; sIndex < s3.Length; sIndex++)
+                                                    string[] hiddenColumns = RowHiddenString.Split(new char[] { ',' });//行表示列
+                                                    for (int sIndex = 0; sIndex < hiddenColumns.Length; sIndex++)
                                                     {
-                                                        if (s3[sIndex] == sourceDataTable.Columns[col].ColumnName)
+                                                        if (hiddenColumns[sIndex] == sourceDataTable.Columns[col].ColumnName)
                                                         {
                                                             IsRowHideFlag = true;
                                                             break;
@@ -627,8 +627,8 @@ namespace AlmeTo
                                                 edoc.setAddPage();
                                                 PageCount++;
                                                 counterOfPages = 0;
-                                                SuccessBindingColumns2.Clear();//バインド情報をクリア
-                                                FailureBindingColumns2.Clear();//バインド情報をクリア
+                                                PageSuccessBindingColumns.Clear();//バインド情報をクリア
+                                                PageFailureBindingColumns.Clear();//バインド情報をクリア
                                                 sP.CopyTo(sB, 0);
                                                 break;
                                             }
@@ -650,7 +650,7 @@ namespace AlmeTo
                                 {
                                     // 帳票雛型にあるテキストカラムが明細のデータレコードセットに無いと
                                     // そのカラム以下のセルにはデータバインドしない問題の対策
-                                    if (SuccessBindingColumns2.IndexOf(sourceDataTable.Columns[col].ColumnName) > -1 ||
+                                    if (PageSuccessBindingColumns.IndexOf(sourceDataTable.Columns[col].ColumnName) > -1 ||
                                         counterOfPages < 2)   // 2ページ以内は常に
                                     {
                                         if (FieldDataBinding)
@@ -894,7 +894,7 @@ namespace AlmeTo
                                         // page and emptied whenever a page opens.
                                         if (counterOfPages == 1)
                                         {
-                                            SuccessBindingColumns2.Add(sourceDataTable.Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
+                                            PageSuccessBindingColumns.Add(sourceDataTable.Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
                                         }
                                     }
                                     else
@@ -906,7 +906,7 @@ namespace AlmeTo
                                         }
                                         if (counterOfPages == 1)
                                         {
-                                            FailureBindingColumns2.Add(sourceDataTable.Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
+                                            PageFailureBindingColumns.Add(sourceDataTable.Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
                                         }
                                     }
                                 }
@@ -922,10 +922,10 @@ namespace AlmeTo
                         for (int col = 0; col < sourceDataTable.Columns.Count; col++)
                         {
                             bool IsRowHideFlag = false;
-                            string[] s3 = RowHiddenString.Split(new char[] { ',' });//行表示列
-                            for (int sIndex = 0; sIndex < s3.Length; sIndex++)
+                            string[] hiddenColumns = RowHiddenString.Split(new char[] { ',' });//行表示列
+                            for (int sIndex = 0; sIndex < hiddenColumns.Length; sIndex++)
                             {
-                                if (s3[sIndex] == sourceDataTable.Columns[col].ColumnName)
+                                if (hiddenColumns[sIndex] == sourceDataTable.Columns[col].ColumnName)
                                 {
                                     IsRowHideFlag = true;
                                     break;
@@ -1993,12 +1993,12 @@ namespace AlmeTo
                 /// <summary>
                 /// バインド成功したデータソースの列を記録しておく(改ページ後にクリアされる)
                 /// </summary>
-                private System.Collections.ArrayList SuccessBindingColumns2 = new System.Collections.ArrayList();
+                private System.Collections.ArrayList PageSuccessBindingColumns = new System.Collections.ArrayList();
 
                 /// <summary>
                 /// バインド失敗したデータソースの列を記録しておく(改ページ後にクリアされる)
                 /// </summary>
-                private System.Collections.ArrayList FailureBindingColumns2 = new System.Collections.ArrayList();
+                private System.Collections.ArrayList PageFailureBindingColumns = new System.Collections.ArrayList();
 
                 private int counterOfPages = 0;//改ページ後のカウンタ
 
@@ -2250,8 +2250,8 @@ namespace AlmeTo
                                         edoc.setAddPage();
                                         PageCount++;
                                         counterOfPages = 0;
-                                        SuccessBindingColumns2.Clear();//バインド情報をクリア
-                                        FailureBindingColumns2.Clear();//バインド情報をクリア
+                                        PageSuccessBindingColumns.Clear();//バインド情報をクリア
+                                        PageFailureBindingColumns.Clear();//バインド情報をクリア
                                     }
                                     else
                                     {
@@ -2261,7 +2261,7 @@ namespace AlmeTo
                                         {
                                             if (ChangingPageConditionString != "")
                                             {
-                                                bool AddPageFlag2 = false;//ForEachBreak orAnd
+                                                bool KeyAddPageFlag = false;//ForEachBreak orAnd
                                                 #region どちらも設定されている場合
                                                 for (int col = 0; col < sourceDataSet.Tables[Dset].Columns.Count; col++)
                                                 {
@@ -2278,9 +2278,9 @@ namespace AlmeTo
                                                 }
                                                 if (AddPageFlag == false)
                                                 {
-                                                    for (int s1 = 0; s1 < sP.Length; s1++)
+                                                    for (int keyIndex = 0; keyIndex < sP.Length; keyIndex++)
                                                     {
-                                                        if (sP[s1] != sB[s1])
+                                                        if (sP[keyIndex] != sB[keyIndex])
                                                         {
                                                             for (int col = 0; col < sourceDataSet.Tables[Dset].Columns.Count; col++)
                                                             {
@@ -2292,17 +2292,17 @@ namespace AlmeTo
                                                             edoc.setAddPage();
                                                             PageCount++;
                                                             counterOfPages = 0;
-                                                            SuccessBindingColumns2.Clear();//バインド情報をクリア
-                                                            FailureBindingColumns2.Clear();//バインド情報をクリア
+                                                            PageSuccessBindingColumns.Clear();//バインド情報をクリア
+                                                            PageFailureBindingColumns.Clear();//バインド情報をクリア
                                                             sP.CopyTo(sB, 0);
-                                                            AddPageFlag2 = true;
+                                                            KeyAddPageFlag = true;
                                                             break;
                                                         }
                                                     }
 
                                                     sP.CopyTo(sB, 0);
                                                 }
-                                                if (AddPageFlag2 == false)
+                                                if (KeyAddPageFlag == false)
                                                 {
                                                     // Same rule as the Excel page breaks: with
                                                     // ChangingPageRowCount 3, the fourth row on a page
@@ -2317,8 +2317,8 @@ namespace AlmeTo
                                                         AddPageFlag = true;
                                                         PageCount++;
                                                         counterOfPages = 0;
-                                                        SuccessBindingColumns2.Clear();//バインド情報をクリア
-                                                        FailureBindingColumns2.Clear();//バインド情報をクリア
+                                                        PageSuccessBindingColumns.Clear();//バインド情報をクリア
+                                                        PageFailureBindingColumns.Clear();//バインド情報をクリア
                                                     }
                                                 }
                                                 #endregion
@@ -2336,8 +2336,8 @@ namespace AlmeTo
                                                     AddPageFlag = true;
                                                     PageCount++;
                                                     counterOfPages = 0;
-                                                    SuccessBindingColumns2.Clear();//バインド情報をクリア
-                                                    FailureBindingColumns2.Clear();//バインド情報をクリア
+                                                    PageSuccessBindingColumns.Clear();//バインド情報をクリア
+                                                    PageFailureBindingColumns.Clear();//バインド情報をクリア
                                                 }
                                             }
                                         }
@@ -2358,9 +2358,9 @@ namespace AlmeTo
                                             }
                                             if (AddPageFlag == false)
                                             {
-                                                for (int s1 = 0; s1 < sP.Length; s1++)
+                                                for (int keyIndex = 0; keyIndex < sP.Length; keyIndex++)
                                                 {
-                                                    if (sP[s1] != sB[s1])
+                                                    if (sP[keyIndex] != sB[keyIndex])
                                                     {
                                                         for (int col = 0; col < sourceDataSet.Tables[Dset].Columns.Count; col++)
                                                         {
@@ -2369,8 +2369,8 @@ namespace AlmeTo
                                                         edoc.setAddPage();
                                                         PageCount++;
                                                         counterOfPages = 0;
-                                                        SuccessBindingColumns2.Clear();//バインド情報をクリア
-                                                        FailureBindingColumns2.Clear();//バインド情報をクリア
+                                                        PageSuccessBindingColumns.Clear();//バインド情報をクリア
+                                                        PageFailureBindingColumns.Clear();//バインド情報をクリア
                                                         sP.CopyTo(sB, 0);
                                                         break;
                                                     }
@@ -2392,7 +2392,7 @@ namespace AlmeTo
                                         {
                                             // 帳票雛型にあるテキストカラムが明細のデータレコードセットに無いと
                                             // そのカラム以下のセルにはデータバインドしない問題の対策
-                                            if (SuccessBindingColumns2.IndexOf(sourceDataSet.Tables[Dset].Columns[col].ColumnName) > -1 ||
+                                            if (PageSuccessBindingColumns.IndexOf(sourceDataSet.Tables[Dset].Columns[col].ColumnName) > -1 ||
                                                 counterOfPages < 2)   // 2ページ以内は常に
                                             {
                                                 #region 印刷データの設定
@@ -2570,7 +2570,7 @@ namespace AlmeTo
                                                 }
                                                 if (counterOfPages == 1)
                                                 {
-                                                    SuccessBindingColumns2.Add(sourceDataSet.Tables[Dset].Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
+                                                    PageSuccessBindingColumns.Add(sourceDataSet.Tables[Dset].Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
                                                 }
                                             }
                                             else
@@ -2582,7 +2582,7 @@ namespace AlmeTo
                                                 }
                                                 if (counterOfPages == 1)
                                                 {
-                                                    FailureBindingColumns2.Add(sourceDataSet.Tables[Dset].Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
+                                                    PageFailureBindingColumns.Add(sourceDataSet.Tables[Dset].Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
                                                 }
                                             }
                                         }
@@ -2785,7 +2785,7 @@ namespace AlmeTo
                                             // tables, so it keeps the value left by table 0.
                                             if (counterOfPages == 1)
                                             {
-                                                SuccessBindingColumns2.Add(sourceDataSet.Tables[Dset].Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
+                                                PageSuccessBindingColumns.Add(sourceDataSet.Tables[Dset].Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
                                             }
                                         }
                                         else
@@ -2797,7 +2797,7 @@ namespace AlmeTo
                                             }
                                             if (counterOfPages == 1)
                                             {
-                                                FailureBindingColumns2.Add(sourceDataSet.Tables[Dset].Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
+                                                PageFailureBindingColumns.Add(sourceDataSet.Tables[Dset].Columns[col].ColumnName);//改ページ後の明細件数１件目で記録しておく
                                             }
                                         }
                                     }
