@@ -128,15 +128,15 @@ namespace AlmeTo
             {
                 if (a_dt.Rows[i]["フラグ"].ToString() == "0")
                 {
-                    string eldate = "Sum(サイズ)";
+                    string sumExpression = "Sum(サイズ)";
                     string folpath = a_dt.Rows[i]["絶対パス"].ToString();
-                    string parent = "";
-                    parent += "フォルダフルパス = '";
-                    parent += folpath.Replace("'", "''");
-                    parent += "' Or フォルダフルパス Like '";
-                    parent += likeEscape(folpath);
-                    parent += "\\*'";
-                    a_dt.Rows[i]["サイズ"] = a_dt.Compute(eldate, parent);
+                    string filter = "";
+                    filter += "フォルダフルパス = '";
+                    filter += folpath.Replace("'", "''");
+                    filter += "' Or フォルダフルパス Like '";
+                    filter += likeEscape(folpath);
+                    filter += "\\*'";
+                    a_dt.Rows[i]["サイズ"] = a_dt.Compute(sumExpression, filter);
                     if (a_dt.Rows[i]["サイズ"].ToString() == "")
                     {
                         a_dt.Rows[i]["サイズ"] = 0;

@@ -272,39 +272,39 @@ namespace AlmeTo
 						{
 							if(dr["RESULT_OUTPUT_PDF_MS"].ToString() != "1")
 							{
-								Excel.XlFixedFormatType	fileFormat1;
-								Excel.XlFixedFormatQuality	fileQulity1;
-								fileFormat1		= Excel.XlFixedFormatType.xlTypePDF;
-								fileQulity1		= Excel.XlFixedFormatQuality.xlQualityStandard;
+								Excel.XlFixedFormatType	fileFormat;
+								Excel.XlFixedFormatQuality	fileQuality;
+								fileFormat		= Excel.XlFixedFormatType.xlTypePDF;
+								fileQuality		= Excel.XlFixedFormatQuality.xlQualityStandard;
 								// Any quality text other than the two recognized names falls back
 								// to xlQualityStandard.
 								if(dr["OUTPUT_PDF_MS_QUALITY"].GetType() != typeof(DBNull))
 								{
 									if(dr["OUTPUT_PDF_MS_QUALITY"].ToString() == "xlQualityMinimum")
 									{
-										fileQulity1		= Excel.XlFixedFormatQuality.xlQualityMinimum;
+										fileQuality		= Excel.XlFixedFormatQuality.xlQualityMinimum;
 									}
 									if(dr["OUTPUT_PDF_MS_QUALITY"].ToString() == "xlQualityStandard")
 									{
-										fileQulity1		= Excel.XlFixedFormatQuality.xlQualityStandard;
+										fileQuality		= Excel.XlFixedFormatQuality.xlQualityStandard;
 									}
 								}
-								Object printFrom2;
-								Object printTo2;
-								printFrom2	= missing;
-								printTo2	= missing;
+								Object exportFrom;
+								Object exportTo;
+								exportFrom	= missing;
+								exportTo	= missing;
 								if(dr["OUTPUT_PDF_MS_STARTPAGE"].GetType() != typeof(DBNull))
 								{
 									if(dr["OUTPUT_PDF_MS_STARTPAGE"].ToString() != "0")
 									{
-										printFrom2	= Convert.ToInt32(dr["OUTPUT_PDF_MS_STARTPAGE"]);
+										exportFrom	= Convert.ToInt32(dr["OUTPUT_PDF_MS_STARTPAGE"]);
 									}
 								}
 								if(dr["OUTPUT_PDF_MS_ENDPAGE"].GetType() != typeof(DBNull))
 								{
 									if(dr["OUTPUT_PDF_MS_ENDPAGE"].ToString() != "0")
 									{
-										printTo2	= Convert.ToInt32(dr["OUTPUT_PDF_MS_ENDPAGE"]);
+										exportTo	= Convert.ToInt32(dr["OUTPUT_PDF_MS_ENDPAGE"]);
 									}
 								}
 
@@ -315,7 +315,7 @@ namespace AlmeTo
 
 									strOut		= dr["RESULT_FILENAME_PDF_MS"].ToString();
 									strTempOut	= strOut;
-									if (workBook != null) workBook.ExportAsFixedFormat(fileFormat1, strTempOut, fileQulity1, isVisible, editable, printFrom2, printTo2, paramFalse, missing);
+									if (workBook != null) workBook.ExportAsFixedFormat(fileFormat, strTempOut, fileQuality, isVisible, editable, exportFrom, exportTo, paramFalse, missing);
 									dr["RESULT_OUTPUT_PDF_MS"]	= "1";
 								}
 								catch (Exception ex)
@@ -333,37 +333,37 @@ namespace AlmeTo
 						{
 							if(dr["RESULT_OUTPUT_XPS_MS"].ToString() != "1")
 							{
-								Excel.XlFixedFormatType	fileFormat2;
-								Excel.XlFixedFormatQuality	fileQulity2;
-								fileFormat2	= Excel.XlFixedFormatType.xlTypeXPS;
-								fileQulity2	= Excel.XlFixedFormatQuality.xlQualityStandard;
+								Excel.XlFixedFormatType	fileFormat;
+								Excel.XlFixedFormatQuality	fileQuality;
+								fileFormat	= Excel.XlFixedFormatType.xlTypeXPS;
+								fileQuality	= Excel.XlFixedFormatQuality.xlQualityStandard;
 								if(dr["OUTPUT_XPS_MS_QUALITY"].GetType() != typeof(DBNull))
 								{
 									if(dr["OUTPUT_XPS_MS_QUALITY"].ToString() == "xlQualityMinimum")
 									{
-										fileQulity2		= Excel.XlFixedFormatQuality.xlQualityMinimum;
+										fileQuality		= Excel.XlFixedFormatQuality.xlQualityMinimum;
 									}
 									if(dr["OUTPUT_XPS_MS_QUALITY"].ToString() == "xlQualityStandard")
 									{
-										fileQulity2		= Excel.XlFixedFormatQuality.xlQualityStandard;
+										fileQuality		= Excel.XlFixedFormatQuality.xlQualityStandard;
 									}
 								}
-								Object printFrom2;
-								Object printTo2;
-								printFrom2	= missing;
-								printTo2	= missing;
+								Object exportFrom;
+								Object exportTo;
+								exportFrom	= missing;
+								exportTo	= missing;
 								if(dr["OUTPUT_XPS_MS_STARTPAGE"].GetType() != typeof(DBNull))
 								{
 									if(dr["OUTPUT_XPS_MS_STARTPAGE"].ToString() != "0")
 									{
-										printFrom2	= Convert.ToInt32(dr["OUTPUT_XPS_MS_STARTPAGE"]);
+										exportFrom	= Convert.ToInt32(dr["OUTPUT_XPS_MS_STARTPAGE"]);
 									}
 								}
 								if(dr["OUTPUT_XPS_MS_ENDPAGE"].GetType() != typeof(DBNull))
 								{
 									if(dr["OUTPUT_XPS_MS_ENDPAGE"].ToString() != "0")
 									{
-										printTo2	= Convert.ToInt32(dr["OUTPUT_XPS_MS_ENDPAGE"]);
+										exportTo	= Convert.ToInt32(dr["OUTPUT_XPS_MS_ENDPAGE"]);
 									}
 								}
 
@@ -374,7 +374,7 @@ namespace AlmeTo
 
 									strOut		= dr["RESULT_FILENAME_XPS_MS"].ToString();
 									strTempOut	= strOut;
-									if (workBook != null) workBook.ExportAsFixedFormat(fileFormat2, strTempOut, fileQulity2, isVisible, editable, printFrom2, printTo2, paramFalse, missing);
+									if (workBook != null) workBook.ExportAsFixedFormat(fileFormat, strTempOut, fileQuality, isVisible, editable, exportFrom, exportTo, paramFalse, missing);
 									dr["RESULT_OUTPUT_XPS_MS"]	= "1";
 								}
 								catch (Exception ex)

@@ -77,7 +77,7 @@ namespace AlmeTo
             PrinterSettings.StringCollection sc = PrinterSettings.InstalledPrinters;
             foreach (String printerName in sc)
             {
-                al.Add((Object)printerName);
+                al.Add(printerName);
             }
 
             return al;
