@@ -1082,8 +1082,6 @@ namespace AlmeTo
 					{
 						if (sb.ToString().ToLower() == "Microsoft Office Word".ToLower() && sb2.ToString().ToLower() == "#32770".ToLower())
 						{
-							string d = sb.ToString();
-
 							IntPtr clickBtn = IntPtr.Zero;
 							bool target = false;
 							EnumChildWindows(hWnd, new EnumWindowsDelegate(delegate(IntPtr c_hWnd, int c_lParam)
