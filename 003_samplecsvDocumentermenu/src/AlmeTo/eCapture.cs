@@ -882,7 +882,7 @@ namespace AlmeTo
             // Computed through double, exact for these small powers. Convert.ToInt32 throws
             // OverflowException from 26^7 on, so names of seven or more letters cannot be
             // converted.
-            return Convert.ToInt32(Math.Pow(Convert.ToDouble(x), Convert.ToDouble(y)));
+            return Convert.ToInt32(Math.Pow(x, y));
         }
         /// <summary>
         /// [string]が[数値]かどうか算出
