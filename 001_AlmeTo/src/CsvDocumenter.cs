@@ -2107,7 +2107,6 @@ namespace AlmeTo
             }
             rows.TrimToSize();
 
-
             for (int i = 0; i < rows.Count; i++)
             {
                 // A row with a different number of fields from the first row stops the run with a
@@ -2280,7 +2279,6 @@ namespace AlmeTo
                 p = s + 1;
             }
             rows.TrimToSize();
-
 
             for (int i = 0; i < rows.Count; i++)
             {
